@@ -1,0 +1,21 @@
+using System;
+using System.Xml.Serialization;
+using UnityEngine;
+
+[Serializable]
+public class BehaviourModificationReference : AssetReferenceGeneric<BehaviourModification>
+{
+    public BehaviourModificationReference(BehaviourModification asset) : base(asset)
+    {
+    }
+
+    public static implicit operator BehaviourModificationReference(BehaviourModification asset)
+    {
+        return new BehaviourModificationReference(asset);
+    }
+
+    public static implicit operator BehaviourModification(BehaviourModificationReference reference)
+    {
+        return reference.GetAsset();
+    }
+}

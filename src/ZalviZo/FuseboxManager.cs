@@ -1,0 +1,11 @@
+namespace ZalviZo
+{
+    /// <summary>
+    /// Singleton with no members of its own.
+    /// </summary>
+    public class FuseboxManager : Singleton<FuseboxManager>
+    {
+
+    }
+
+}
