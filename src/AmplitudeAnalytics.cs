@@ -176,7 +176,7 @@ public class AmplitudeAnalytics : Singleton< AmplitudeAnalytics >
 
         // Only the first cached asset whose identifier is exactly "LooseAssets" is used. If there
         // is none, the key is left out entirely.
-        foreach( DownloadableAsset asset in ZalviZo.Singleton< ZalviZo.AssetVersionCatalogue >.Instance.CachedAssets )
+        foreach( DownloadableAsset asset in ZalviZo.Singleton< AssetVersionCatalogue >.Instance.CachedAssets )
         {
             if( asset.FileIdentifier.CompareTo( "LooseAssets" ) == 0 )
             {

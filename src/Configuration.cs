@@ -132,7 +132,7 @@ public class Configuration : Singleton<Configuration> {
 			// Each offer is cast to the common offer type; a null IAP list throws and the load is
 			// reported as failed.
 			IAPOffers.Instance.SetUpFromJson(Configuration.Current.IAP.ConvertAll(ot => (ZalviZo.IAPOfferType)ot));
-			ZalviZo.AchievementsAPI.Instance.SetUpFromJson(Configuration.Current.AchievementData);
+			AchievementsAPI.Instance.SetUpFromJson(Configuration.Current.AchievementData);
 			PostGameHintProvider.Instance.UpdateHintsFromConfig(Configuration.Current.PostGameHintConfig);
 
 			// Any exception above leaves this false even though m_model may already hold the new

@@ -1,4 +1,4 @@
-using BoardEffects;
+using static BoardEffects;
 using UnityEngine;
 
 

@@ -13,14 +13,14 @@ public class HelpshiftBreadcrumbProvider : Singleton<HelpshiftBreadcrumbProvider
             HelpshiftManager.Instance.LayBreadcrumb("[IAP] OnSuccessfulPurchaseMade: " + arg1.OfferText);
         };
         
-        IAPOffers.Instance.OnPurchaseFailure += (IAPOfferType arg1, string reason) =>
+        IAPOffers.Instance.OnPurchaseFailure += (IAPOfferType arg1, System.Collections.Generic.Dictionary<string, object> data) =>
         {
-            HelpshiftManager.Instance.LayBreadcrumb("[IAP] OnPurchaseFailure: " + arg1.OfferText + " - Reason: " + reason);
+            HelpshiftManager.Instance.LayBreadcrumb("[IAP] OnPurchaseFailure: " + arg1.OfferText + " - Reason: " + (data.ContainsKey("reason") ? data["reason"] : ""));
         };
         
-        IAPOffers.Instance.OnPurchaseCancelled += (IAPOfferType arg1, string reason) =>
+        IAPOffers.Instance.OnPurchaseCancelled += (IAPOfferType arg1, System.Collections.Generic.Dictionary<string, object> data) =>
         {
-            HelpshiftManager.Instance.LayBreadcrumb("[IAP] OnPurchaseCancelled: " + arg1.OfferText + " - Reason: " + reason);
+            HelpshiftManager.Instance.LayBreadcrumb("[IAP] OnPurchaseCancelled: " + arg1.OfferText + " - Reason: " + (data.ContainsKey("reason") ? data["reason"] : ""));
         };
 
         UIScreenManager.Instance.OnScreenShown += (UIScreen screen) =>

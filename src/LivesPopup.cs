@@ -66,7 +66,7 @@ public class LivesPopup : UIPopUp
 		Action<CompletedPurchaseData> successCallback = completedPurchaseData =>
 		{
 			Singleton<AmplitudeAnalytics>.Instance.CompletePurchaseReplenishLives(completedPurchaseData.BeansCharged, completedPurchaseData.GemsCharged);
-			Singleton<SaveData>.Instance.StatusModel.ReplenishLives();
+			Singleton<SaveData>.Instance.StatusModel.ReplenishLives(true);
 			Singleton<SaveData>.Instance.SaveModels();
 			Singleton<UIPopupManager>.Instance.DismissCurrentPopup();
 		};

@@ -20,7 +20,7 @@ public class MapTemplate : ScriptableObject {
 			if( template != null ) {
 				// A same-named template from an asset bundle takes precedence over the serialized
 				// one.
-				BoardTemplate update = AssetVersionCatalogue.Instance.LoadFromAssetBundles<BoardTemplate>( template.name );
+				BoardTemplate update = AssetVersionCatalogue.Instance.LoadFromAssetBundles( template.name ) as BoardTemplate;
 
 				if( update != null ) {
 					DebugLog.Log( "[LevelReference] Found an updated version of " + template.name );

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using ZalviZo;
 
 public class MessagePopup : MonoBehaviour
 {

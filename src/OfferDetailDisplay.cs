@@ -143,15 +143,15 @@ public class OfferDetailDisplay : MonoBehaviour
         m_text02.text = (string.IsNullOrEmpty(m_data.Description) ? string.Empty : ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.Description));
         // If the main icon does not load, the fallback icon is tried, and m_loadedTexture is
         // overwritten by that second call.
-        if (!AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.IconTextureID, forceLoad: true, out m_loadedTexture))
+        if (!AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.IconTextureID, fallBackToResources: true, out m_loadedTexture))
         {
-            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.FallbackIconTextureID, forceLoad: true, out m_loadedTexture);
+            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.FallbackIconTextureID, fallBackToResources: true, out m_loadedTexture);
         }
         if (m_data.ShowBanner)
         {
             m_bannerHierarchy.SetActive(true);
             m_bannerText.text = ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.BannerText);
-            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_bannerSprite, m_data.BannerTextureID, forceLoad: true, out m_loadedBanner);
+            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_bannerSprite, m_data.BannerTextureID, fallBackToResources: true, out m_loadedBanner);
         }
         else
         {
@@ -166,7 +166,7 @@ public class OfferDetailDisplay : MonoBehaviour
             // The localised text is a format string whose {0} receives the percentage, e.g. a pack
             // priced 100 offered at 60 would read as 40 if the percentage is the saving.
             m_discountBannerText.text = string.Format(ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.DiscountOfferBannerText), percentageDiscount);
-            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_discountBannerSprite, m_data.DiscountOfferBannerTextureID, forceLoad: true, out m_loadedDiscountBanner);
+            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_discountBannerSprite, m_data.DiscountOfferBannerTextureID, fallBackToResources: true, out m_loadedDiscountBanner);
         }
         else
         {
@@ -211,7 +211,7 @@ public class OfferDetailDisplay : MonoBehaviour
         if (m_displayState == DisplayState.OnOffer)
         {
             // Assumes HOURS_DISPLAY_CUTOFF is set; .Value on a missing integer throws.
-            m_offerCountdown.text = TimeUtils.GetFormattedTimeStringForOffers(m_data.GetOfferTimeRemaining(), ZalviZo.Singleton<AppConfiguration>.Instance.GetConfigurationInteger("HOURS_DISPLAY_CUTOFF").Value, excludeSeconds: true);
+            m_offerCountdown.text = TimeUtils.GetFormattedTimeStringForOffers(m_data.GetOfferTimeRemaining(), ZalviZo.Singleton<AppConfiguration>.Instance.GetConfigurationInteger("HOURS_DISPLAY_CUTOFF").Value, includeRemaining: true);
             // Exactly one of the two previous-cost hierarchies is shown, or neither when there is
             // no replaced pack.
             if (m_shopItemToReplace == null)

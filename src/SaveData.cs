@@ -202,7 +202,7 @@ public class SaveData : Singleton<SaveData>
     /// Sync types other than LocalOnly run as a coroutine, so the remote work and successCallback
     /// complete after this method returns.
     /// </summary>
-    public void SaveModels(SaveType saveType, bool overwriteRemoteData = false, Action<bool> successCallback = null)
+    public void SaveModels(SaveType saveType = SaveType.SyncUpToServer, bool overwriteRemoteData = false, Action<bool> successCallback = null)
     {
         DebugLog.LogWarning("[SaveData] Warning: Synchronising with Parse and Saving Models? " + saveType);
 

@@ -16,7 +16,7 @@ namespace ZalviZo
         public override bool IsSupportedForCurrentPlatform()
         {
             return Application.platform == RuntimePlatform.Android && 
-                (BuildConfig.Instance.GetAndroidAppStore() == BuildConfig.AndroidAppStore.Default || 
+                (BuildConfig.Instance.GetAndroidAppStore() == BuildConfig.AndroidAppStore.GooglePlay || 
 				 BuildConfig.Instance.GetAndroidAppStore() == BuildConfig.AndroidAppStore.SamsungApps);
         }
 

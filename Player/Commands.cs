@@ -1,0 +1,122 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>The typed commands: what a player does to the device, and what they see on it.</summary>
+    public class Commands
+    {
+        /// <summary>Frames run after a touch, so its handlers and the next frame's updates take effect.</summary>
+        private const int FramesAfterInput = 3;
+
+        private readonly TextWriter m_out;
+
+        public Commands(TextWriter output)
+        {
+            m_out = output;
+        }
+
+        public void Run(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+            {
+                return;
+            }
+            m_out.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (words[0])
+                {
+                    case "wait":
+                        EngineHost.RunFor(float.Parse(Arg(words, 1), CultureInfo.InvariantCulture));
+                        break;
+                    case "screen":
+                        Screen();
+                        break;
+                    case "gui":
+                        foreach (string item in GUI.LastFrame)
+                        {
+                            m_out.WriteLine("  " + item);
+                        }
+                        break;
+                    case "press":
+                        GUI.Press(Rest(words, 1));
+                        Frames(FramesAfterInput);
+                        break;
+                    case "tap":
+                        Touch.Tap(Find(Arg(words, 1)));
+                        Frames(FramesAfterInput);
+                        break;
+                    case "drag":
+                        Touch.Drag(Find(Arg(words, 1)), float.Parse(Arg(words, 2), CultureInfo.InvariantCulture), float.Parse(Arg(words, 3), CultureInfo.InvariantCulture));
+                        Frames(FramesAfterInput);
+                        break;
+                    case "type":
+                        Touch.Type(Find(Arg(words, 1)), Rest(words, 2));
+                        Frames(FramesAfterInput);
+                        break;
+                    case "key":
+                        Touch.Key(Arg(words, 1));
+                        Frames(FramesAfterInput);
+                        break;
+                    case "quit":
+                        Application.Quit();
+                        break;
+                    default:
+                        m_out.WriteLine("error: unknown command '" + words[0] + "' (wait, screen, gui, press, tap, drag, type, key, quit)");
+                        break;
+                }
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException)
+            {
+                m_out.WriteLine("error: " + e.Message);
+            }
+        }
+
+        private static string Arg(string[] words, int index)
+        {
+            if (index >= words.Length)
+            {
+                throw new ArgumentException("missing argument " + index + " for " + words[0]);
+            }
+            return words[index];
+        }
+
+        private static string Rest(string[] words, int index)
+        {
+            return string.Join(" ", words.Skip(index));
+        }
+
+        private static void Frames(int count)
+        {
+            for (int i = 0; i < count && !EngineHost.QuitRequested; i++)
+            {
+                EngineHost.Frame();
+            }
+        }
+
+        /// <summary>Finds an active object by its path from the root, or by the end of its path.</summary>
+        public static GameObject Find(string path)
+        {
+            GameObject found = GameObject.Find(path);
+            if (found == null)
+            {
+                throw new ArgumentException("nothing active at '" + path + "'");
+            }
+            return found;
+        }
+
+        /// <summary>Prints what the display shows: each active text and button, by path.</summary>
+        private void Screen()
+        {
+            foreach (string row in Display.Rows())
+            {
+                m_out.WriteLine("  " + row);
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Namespaces of the project's own libraries that files import but take no type from.
+namespace PicnicCommonUI
+{
+}
+
+namespace PicnicRestClient
+{
+}
+
+namespace LDResources.Save
+{
+}

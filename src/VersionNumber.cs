@@ -1,0 +1,42 @@
+using UnityEngine;
+using ZalviZo;
+
+/// <summary>
+/// The app's own version, major.minor with the minor shown as three digits (1.808). Saved models
+/// record it so later versions can tell which layout a file was written with; increase it when a
+/// saved model changes.
+/// </summary>
+public class VersionNumber : Singleton<VersionNumber>
+{
+	[SerializeField]
+	private int m_majorVersion = 1;
+
+	[SerializeField]
+	private int m_minorVersion = 808;
+
+	public int GetMajorVersion()
+	{
+		return m_majorVersion;
+	}
+
+	public int GetMinorVersion()
+	{
+		return m_minorVersion;
+	}
+
+	/// <summary>
+	/// For example "1.808".
+	/// </summary>
+	public string GetVersionString()
+	{
+		return VersionUtils.GetVersionString(m_majorVersion, m_minorVersion);
+	}
+
+	/// <summary>
+	/// The version as one number for ordering, for example 1.808f.
+	/// </summary>
+	public float GetVersionFloatingPointNumber()
+	{
+		return VersionUtils.GetVersionFloatingPointNumber(m_majorVersion, m_minorVersion);
+	}
+}
