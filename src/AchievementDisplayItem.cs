@@ -76,7 +76,7 @@ public class AchievementDisplayItem : MonoBehaviour
 				{
 					if(child.gameObject != m_lockedSprite)
 					{
-						child.gameObject.InstantlySetAlpha(0.5f);
+						Tk2dHOTweenUtils.InstantlySetAlpha(child.gameObject, 0.5f);
 					}
 				}
 			}

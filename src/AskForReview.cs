@@ -11,7 +11,8 @@ public enum AskForReviewResponse
 {
 	OK,
 	Cancel,
-	NeverAskAgain
+	NeverAskAgain,
+	RemindMeLater
 }
 
 /// <summary>

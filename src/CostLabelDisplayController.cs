@@ -1,5 +1,5 @@
 using UnityEngine;
-using BoardEffects;
+using static BoardEffects;
 
 /// <summary>
 /// Label for a price or reward with a currency icon. It exposes a SmartCounter once a Show method

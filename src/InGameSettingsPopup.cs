@@ -49,7 +49,7 @@ public class InGameSettingsPopup : MonoBehaviour
 			string cancelText = Singleton<LanguageProvider>.Instance.GetNamedTextImmediate("give_up_popup_cancel");
 			// Confirming the give-up shows the level-lost result instead of quitting directly.
 			Action confirmCallback = () => Singleton<GameFlowCoordinator>.Instance.ShowLevelLostPopup();
-			Singleton<CommonUtils>.Instance.ShowGenericPopup(title, body, confirmCallback: confirmCallback, cancelText: cancelText, confirmText: confirmText);
+			Singleton<CommonUtils>.Instance.ShowGenericPopup(title, body, confirmCallback, null, confirmText, cancelText);
 		}
 	}
 

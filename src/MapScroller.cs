@@ -250,7 +250,7 @@ public class MapScroller : MonoBehaviour
 		m_isScrollRunning = false;
 	}
 
-	public void ScrollTo(GameObject target, float duration, System.Action onComplete)
+	public void ScrollTo(GameObject target, float duration, System.Action onComplete = null)
 	{
 		if(gameObject.activeInHierarchy)
 		{

@@ -10,3 +10,7 @@ namespace PicnicRestClient
 namespace LDResources.Save
 {
 }
+
+namespace ZalviZo.Analytics
+{
+}

@@ -30,7 +30,7 @@ public class SaveDataDisplayer : MonoBehaviour
 	/// </summary>
 	public void SetUp(PlayerProgressModel progressModel, PlayerStatusModel statusModel)
 	{
-		m_levelLabel.text = (progressModel.GetNextLevelToComplete() + 1).ToString();;
+		m_levelLabel.text = (progressModel.GetNextLevelToComplete(null) + 1).ToString();;
 		m_hardCurrencyLabel.text = statusModel.HardCurrency.ToString();
 		m_softCurrencyLabel.text = statusModel.SoftCurrency.ToString();
 	}

@@ -70,7 +70,7 @@ public class TeamplayRewardDisplayController : MonoBehaviour
 				// go to the next one
 				int change = tier.m_target - m_smartCounter.Get();
 				
-				m_smartCounter.Set( tier.m_target, change );
+				m_smartCounter.Set( tier.m_target, change, false, null, BoardEffects.EffectColor.None );
 			
 				// Wait for a while then go up
 				if( tier.m_target != m_amountGathered )
@@ -92,7 +92,7 @@ public class TeamplayRewardDisplayController : MonoBehaviour
 				// 0.
 				int change = m_amountGathered - m_smartCounter.Get();
 				
-				m_smartCounter.Set( m_amountGathered, change );
+				m_smartCounter.Set( m_amountGathered, change, false, null, BoardEffects.EffectColor.None );
 			
 				while(m_gatherDetails.IsUpdating())
 					yield return null;
