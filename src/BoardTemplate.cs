@@ -180,6 +180,12 @@ public class BoardTemplate : ScriptableObject
     public PieceTypeReference[] m_availableBoostsForLevel;
 
     /// <summary>
+    /// The steps of the board tutorial shown the first time the level is played; empty for none.
+    /// </summary>
+    [SerializeField]
+    public BoardTutorialRunner.TutorialStep[] m_tutorialSteps;
+
+    /// <summary>
     /// The asset's name, which is unique among the levels.
     /// </summary>
     public string GetId()

@@ -211,6 +211,7 @@ public class GameBoard : MonoBehaviour
     {
         StopAllCoroutines();
         m_damagePatterns.TearDown();
+        Singleton<BoardTutorialRunner>.Instance.QuitTutorial();
         StopHints();
 
         foreach (GameBoardSpace gbs in m_spaces)
@@ -297,6 +298,7 @@ public class GameBoard : MonoBehaviour
         yield return StartCoroutine(WaitForFinished());
         DoPanicShuffle();
         ShowHints();
+        Singleton<BoardTutorialRunner>.Instance.RunTutorial(m_template);
     }
 
     // ------------------------------------------------------------------------------------------
@@ -456,6 +458,15 @@ public class GameBoard : MonoBehaviour
     /// </summary>
     public bool IsValidUserSwap(int x1, int y1, int x2, int y2)
     {
+        return CanSwapPieces(x1, y1, x2, y2) && !Get(x1, y1).GetActivePiece().IsMoving() && !Get(x2, y2).GetActivePiece().IsMoving();
+    }
+
+    /// <summary>
+    /// Two neighbouring spaces that both hold a piece the player may move, whether or not the
+    /// pieces are still on their way there; the move search uses this while pieces fall.
+    /// </summary>
+    public bool CanSwapPieces(int x1, int y1, int x2, int y2)
+    {
         GameBoardSpace a = Get(x1, y1);
         GameBoardSpace b = Get(x2, y2);
         if (a == null || b == null || Mathf.Abs(x1 - x2) + Mathf.Abs(y1 - y2) != 1)
@@ -465,7 +476,7 @@ public class GameBoard : MonoBehaviour
 
         ActivePiece pieceA = a.GetActivePiece();
         ActivePiece pieceB = b.GetActivePiece();
-        return pieceA != null && pieceB != null && pieceA.IsSwappable() && pieceB.IsSwappable() && !pieceA.IsMoving() && !pieceB.IsMoving();
+        return pieceA != null && pieceB != null && pieceA.IsSwappable() && pieceB.IsSwappable();
     }
 
     /// <summary>
@@ -508,11 +519,15 @@ public class GameBoard : MonoBehaviour
 
     /// <summary>
     /// Starts the player's move; a swap that makes no line and sets off no special is swapped back.
+    /// During a board tutorial only the swap being taught is taken.
     /// </summary>
     public void TrySwap(int x1, int y1, int x2, int y2)
     {
         ReturnSwap(x1, y1, x2, y2);
-        if (!m_interactive || Singleton<GameFlowCoordinator>.Instance.IsMainPartOfRoundOver() || !IsValidUserSwap(x1, y1, x2, y2))
+        // The preview has just been taken back, so the pieces count as moving; CanSwapPieces
+        // leaves that out.
+        if (!m_interactive || Singleton<GameFlowCoordinator>.Instance.IsMainPartOfRoundOver() || !CanSwapPieces(x1, y1, x2, y2)
+            || !Singleton<BoardTutorialRunner>.Instance.IsSwapAllowed(x1, y1, x2, y2))
         {
             return;
         }
@@ -570,7 +585,7 @@ public class GameBoard : MonoBehaviour
         ActivePiece pieceB = b.GetActivePiece();
         bool special = IsSpecialSwap(pieceA, pieceB);
 
-        Swap(x1, y1, x2, y2, false, false, true, true, true);
+        Swap(x1, y1, x2, y2, true, false, true, true, true);
         yield return StartCoroutine(WaitForFinished());
 
         m_searchTools.EvaluateLinesFast(ref m_reusableIslands);
@@ -580,7 +595,7 @@ public class GameBoard : MonoBehaviour
         if (!special && islandA == null && islandB == null)
         {
             Singleton<SessionData>.Instance.GetCurrentLevelSessionData().AddInvalidMoveTried();
-            Swap(x1, y1, x2, y2, false, false, true, true, true);
+            Swap(x1, y1, x2, y2, true, false, true, true, true);
             yield return StartCoroutine(WaitForFinished());
             SetInteractive(true);
             ShowHints();
@@ -672,8 +687,6 @@ public class GameBoard : MonoBehaviour
     {
         ActivePiece pieceA = a.GetActivePiece();
         ActivePiece pieceB = b.GetActivePiece();
-        m_comboTracker.AddToCombo(null, null);
-
         if (pieceA.GetModification() != null && pieceB.GetModification() != null)
         {
             yield return StartCoroutine(DoCombination(a, b));
@@ -1355,7 +1368,6 @@ public class GameBoard : MonoBehaviour
                     {
                         m_pieceCreator.CreateBalancedPiece(gbs, offset, true);
                     }
-                    gbs.GetActivePiece().SetTargetSpace(gbs, false, true);
                     gbs.MarkForNextSeed(gbs.HasSpecificDropFrom());
                     spawnedInColumn[x]++;
                     result.m_piecesCreated++;

@@ -63,7 +63,7 @@ public class HalloweenSpecialComboReaction : ComboReaction
                 int selectedIndex = Random.Range(0, potentials.Count);
                 GameBoardSpace selected = potentials[selectedIndex];
 
-                ZalviZo.Singleton<EffectHelper>.Instance.SpawnFX(m_fxPrefab, vfxSource, selected.transform, comboType.GetEffectColor(), 0.2f, EffectHelper.GameLayerType.UILayerNormal);
+                ZalviZo.Singleton<EffectHelper>.Instance.SpawnFX(m_fxPrefab, vfxSource, selected.transform, comboType.GetEffectColor(), 0.2f, EffectHelper.GameLayerType.UILayerNormal, 0);
                 // Waits out the 0.2 second FX travel time passed to SpawnFX before the piece
                 // changes.
                 yield return new WaitForSeconds(0.2f);

@@ -20,6 +20,6 @@ public class InviteFriendsButton : MonoBehaviour
 
 	private IEnumerator SendInvites()
 	{
-		yield return StartCoroutine(FacebookFriendInviter.Instance.InviteFriendsCoroutine());
+		yield return StartCoroutine(FacebookFriendInviter.Instance.DismissCurrentPopupAndInviteFriendsCoroutine(true));
 	}
 }

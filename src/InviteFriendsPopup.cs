@@ -21,7 +21,7 @@ public class InviteFriendsPopup : MonoBehaviour
 	{
 		// The coroutine runs on the inviter singleton rather than on this popup, so it keeps
 		// running after this popup is dismissed and destroyed.
-		Singleton<FacebookFriendInviter>.Instance.StartCoroutine(Singleton<FacebookFriendInviter>.Instance.DismissCurrentPopupAndInviteFriendsCoroutine());
+		Singleton<FacebookFriendInviter>.Instance.StartCoroutine(Singleton<FacebookFriendInviter>.Instance.DismissCurrentPopupAndInviteFriendsCoroutine(true));
 	}
 
 	private void OnDestroy()

@@ -547,6 +547,16 @@ public class LevelSessionData
         m_extremeFeverMoves--;
     }
 
+    public void AddTrickCombo()
+    {
+        m_trickCombos++;
+    }
+
+    public void AddTreatCombo()
+    {
+        m_treatCombos++;
+    }
+
     public void AddContinueUsed()
     {
         m_numberOfContinuesUsed++;

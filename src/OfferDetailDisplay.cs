@@ -175,7 +175,7 @@ public class OfferDetailDisplay : MonoBehaviour
         if (m_shopItemToReplace != null)
         {
             // Marks the replaced pack as seen but not viewed when its offer is shown.
-            ZalviZo.Singleton<SaveData>.Instance.ProgressModel.SetShopItemStatus(m_shopItemToReplace.Id, isViewed: false, seen: true);
+            ZalviZo.Singleton<SaveData>.Instance.ProgressModel.SetShopItemStatus(m_shopItemToReplace.Id, viewed: false, alerted: true);
         }
     }
 

@@ -262,7 +262,7 @@ public class OutOfMovesPopup : MonoBehaviour
 				}
 			};
 		
-		FacebookFriendInviter.Instance.StartCoroutine(FacebookFriendInviter.Instance.DismissCurrentPopupAndInviteFriendsCoroutine(attemptToInviteFriends: true, closeCallback: closeCallback));
+		FacebookFriendInviter.Instance.StartCoroutine(FacebookFriendInviter.Instance.DismissCurrentPopupAndInviteFriendsCoroutine(fallBackToAppInviteIfNotLoggedIn: true, onCompleteCallback: closeCallback));
 	}
 
 	private void MarkHintAsSeenAndDismiss()

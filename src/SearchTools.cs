@@ -124,7 +124,7 @@ public class SearchTools : MonoBehaviour
 
     private bool TryMove(int x1, int y1, int x2, int y2, List<GameBoardSpace> moveSpaces)
     {
-        if (!m_board.IsValidUserSwap(x1, y1, x2, y2))
+        if (!m_board.CanSwapPieces(x1, y1, x2, y2))
         {
             return false;
         }

@@ -104,15 +104,15 @@ public class ShopItemDetailDisplay : MonoBehaviour
         m_text01.text = (string.IsNullOrEmpty(m_data.Title) ? string.Empty : ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.Title));
         m_text03.text = (string.IsNullOrEmpty(m_data.StrikethroughText) ? string.Empty : ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.StrikethroughText));
         m_text02.text = (string.IsNullOrEmpty(m_data.Description) ? string.Empty : ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.Description));
-        if (!AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.IconTextureID, forceLoad: true, out m_loadedTexture))
+        if (!AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.IconTextureID, fallBackToResources: true, out m_loadedTexture))
         {
-            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.FallbackIconTextureID, forceLoad: true, out m_loadedTexture);
+            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_iconSprite, m_data.FallbackIconTextureID, fallBackToResources: true, out m_loadedTexture);
         }
         if (m_data.ShowBanner)
         {
             m_bannerHierarchy.SetActive(true);
             m_bannerText.text = ZalviZo.Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_data.BannerText);
-            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_bannerSprite, m_data.BannerTextureID, forceLoad: true, out m_loadedBanner);
+            AssetCatalogueUtils.UpdateSpriteWithLoadedTexture(m_bannerSprite, m_data.BannerTextureID, fallBackToResources: true, out m_loadedBanner);
         }
         else
         {

@@ -57,7 +57,7 @@ public class SpawnSpecialComboReaction : ComboReaction
 					// We selected a type, so this is a basic colored piece. We should already have this piece type, so we don't need to adjust.
 					// instead, clear the space and replace it with a piece of the new type for animation.
 					m_gameBoard.ClearSpaceInstant(selected);
-					m_gameBoard.GetPieceCreator().CreatePiece(selected, modSel.GetPieceType(), Vector2.zero);
+					m_gameBoard.GetPieceCreator().CreatePiece(selected, modSel.GetPieceType(), Vector2.zero, false);
 					selected.GetActivePiece().Go3D(true);
 				}
 				

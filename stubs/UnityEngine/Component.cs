@@ -12,7 +12,23 @@ namespace UnityEngine
         internal void Attach(GameObject go)
         {
             m_gameObject = go;
-            name = go.name;
+        }
+
+        /// <summary>A component's name is its game object's.</summary>
+        public override string name
+        {
+            get { return m_gameObject == null ? base.name : m_gameObject.name; }
+            set
+            {
+                if (m_gameObject == null)
+                {
+                    base.name = value;
+                }
+                else
+                {
+                    m_gameObject.name = value;
+                }
+            }
         }
 
         public GameObject gameObject

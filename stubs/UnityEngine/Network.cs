@@ -26,6 +26,18 @@ namespace UnityEngine
             m_files.Add((fieldName, contents ?? new byte[0], fileName));
         }
 
+        /// <summary>The encoded body, as it would be posted.</summary>
+        public byte[] data
+        {
+            get { return ToContent().ReadAsByteArrayAsync().Result; }
+        }
+
+        /// <summary>The headers the body needs (its content type).</summary>
+        public Dictionary<string, string> headers
+        {
+            get { return new Dictionary<string, string> { { "Content-Type", ToContent().Headers.ContentType.ToString() } }; }
+        }
+
         internal HttpContent ToContent()
         {
             if (m_files.Count == 0)

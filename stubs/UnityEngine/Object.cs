@@ -12,7 +12,7 @@ namespace UnityEngine
         private string m_name = "";
         internal bool m_destroyed;
 
-        public string name
+        public virtual string name
         {
             get { return m_name; }
             set { m_name = value ?? ""; }
