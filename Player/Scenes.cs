@@ -14,7 +14,7 @@ namespace Player
         public static void Start()
         {
             EngineHost.RegisterScene(Splash, BuildSplash);
-            EngineHost.RegisterScene("Bootstrap", BuildBootstrap);
+            EngineHost.RegisterScene("Bootstrap", Bootstrap.Build);
             Application.LoadLevel(Splash);
         }
 
@@ -24,13 +24,6 @@ namespace Player
             GameObject root = SceneKit.Add(null, "Splash");
             LoadInToGame loader = SceneKit.Add<LoadInToGame>(root.transform, "LoadInToGame").Set("m_camera", camera);
             SceneKit.Add<LoadingProgress>(root.transform, "LoadingProgress").Set("m_gameLoader", loader);
-            SceneKit.FillBlanks(root);
-        }
-
-        private static void BuildBootstrap()
-        {
-            GameObject root = SceneKit.Add(null, "Bootstrap");
-            SceneKit.Add<GameFlowCoordinator>(root.transform, "GameFlowCoordinator");
             SceneKit.FillBlanks(root);
         }
     }

@@ -296,7 +296,7 @@ namespace UnityEngine
             }
             foreach (Behaviour b in LiveBehaviours())
             {
-                if (s_enabledState.Contains(b))
+                if (Started(b))
                 {
                     Messages.Call(b, "Update", null);
                 }
@@ -304,7 +304,7 @@ namespace UnityEngine
             Coroutines.RunFrame(false);
             foreach (Behaviour b in LiveBehaviours())
             {
-                if (s_enabledState.Contains(b))
+                if (Started(b))
                 {
                     Messages.Call(b, "LateUpdate", null);
                 }
@@ -312,7 +312,7 @@ namespace UnityEngine
             GUI.BeginFrame();
             foreach (Behaviour b in LiveBehaviours())
             {
-                if (s_enabledState.Contains(b))
+                if (Started(b))
                 {
                     Messages.Call(b, "OnGUI", null);
                 }
@@ -324,6 +324,12 @@ namespace UnityEngine
                 s_endOfFrameDestroys.Remove(obj);
                 DestroyNow(obj);
             }
+        }
+
+        /// <summary>Update, LateUpdate and OnGUI reach a behaviour only once its Start has run.</summary>
+        private static bool Started(Behaviour b)
+        {
+            return s_enabledState.Contains(b) && s_started.Contains(b);
         }
 
         /// <summary>Runs frames until the simulated clock has moved on by the given seconds.</summary>
