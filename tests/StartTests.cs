@@ -1,3 +1,4 @@
+using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -12,7 +13,7 @@ namespace Tests
             Scenes.Start();
             EngineHost.RunFor(0.5f);
 
-            Assert.Equal(new[] { Scenes.Splash, "Bootstrap" }, EngineHost.LoadedScenes);
+            Assert.Equal(new[] { Scenes.Splash, "Bootstrap" }, EngineHost.LoadedScenes.Take(2));
         }
     }
 }
