@@ -90,8 +90,9 @@ namespace Player
                 .Set("m_startButtonsToShow", new[] { startButton.gameObject })
                 .Set("m_dailyRewardPopup", Popups.DailyReward());
 
-            SceneKit.Add(screens, "MapScreen", typeof(UIScreen));
-            SceneKit.Add(screens, "GameScreen", typeof(UIScreen), typeof(GameScreen));
+            MapScenes.BuildHud(SceneKit.Add(screens, "MapScreen", typeof(UIScreen)).transform, managers);
+            GameScreenBuilder.Build(SceneKit.Add(screens, "GameScreen", typeof(UIScreen), typeof(GameScreen)).transform, managers);
+            ShopBuilder.Build(screens, managers);
         }
     }
 }

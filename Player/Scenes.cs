@@ -15,6 +15,7 @@ namespace Player
         {
             EngineHost.RegisterScene(Splash, BuildSplash);
             EngineHost.RegisterScene("Bootstrap", Bootstrap.Build);
+            MapScenes.Register();
             Application.LoadLevel(Splash);
         }
 
