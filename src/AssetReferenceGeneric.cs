@@ -26,7 +26,9 @@ public class AssetReferenceGeneric<T> : IAssetReference where T : UnityEngine.Ob
 	private T m_resolvedAsset;
 
 	[NonSerialized]
-	private int m_resolvedAtVersion = -1;
+	// One more than the arbitrator's version the asset was resolved at; 0 until resolved, so an
+	// instance the serializer makes without a constructor starts unresolved.
+	private int m_resolvedAtVersionPlusOne;
 
 	public AssetReferenceGeneric(T asset)
 	{
@@ -42,7 +44,7 @@ public class AssetReferenceGeneric<T> : IAssetReference where T : UnityEngine.Ob
 			m_resourcePath = value;
 			m_builtInAsset = null;
 			m_builtInAssetLoaded = false;
-			m_resolvedAtVersion = -1;
+			m_resolvedAtVersionPlusOne = 0;
 		}
 	}
 
@@ -51,7 +53,7 @@ public class AssetReferenceGeneric<T> : IAssetReference where T : UnityEngine.Ob
 		AssetArbitrator arbitrator = Singleton<AssetArbitrator>.Instance;
 		int version = arbitrator != null ? arbitrator.GetCurrentVersion() : 0;
 
-		if (m_resolvedAtVersion != version)
+		if (m_resolvedAtVersionPlusOne != version + 1)
 		{
 			if (!m_builtInAssetLoaded && !string.IsNullOrEmpty(m_resourcePath))
 			{
@@ -64,7 +66,7 @@ public class AssetReferenceGeneric<T> : IAssetReference where T : UnityEngine.Ob
 			m_builtInAssetLoaded = true;
 
 			m_resolvedAsset = arbitrator != null ? arbitrator.Arbitrate(GetName(), m_builtInAsset) : m_builtInAsset;
-			m_resolvedAtVersion = version;
+			m_resolvedAtVersionPlusOne = version + 1;
 		}
 
 		return m_resolvedAsset;

@@ -115,7 +115,7 @@ namespace UnityEngine
             }
             if (Serialization.IsSerializableClass(type))
             {
-                object copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+                object copy = type.IsValueType ? value : Serialization.NewInstance(type);
                 CopyFields(value, copy, map);
                 return copy;
             }

@@ -91,12 +91,18 @@ namespace UnityEngine
             {
                 return Activator.CreateInstance(type);
             }
-            if (IsSerializableClass(type) && !type.IsAbstract && !type.IsValueType && !type.IsGenericTypeDefinition
-                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if (IsSerializableClass(type) && !type.IsAbstract && !type.IsValueType && !type.IsGenericTypeDefinition)
             {
-                return Activator.CreateInstance(type, true);
+                return NewInstance(type);
             }
             return null;
+        }
+
+        /// <summary>A new instance as the serializer makes one: through the parameterless constructor, or without a constructor when there is none.</summary>
+        public static object NewInstance(Type type)
+        {
+            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
     }
 }
