@@ -20,6 +20,32 @@ namespace Tests
             PlayerPrefs.Reload();
         }
 
+        /// <summary>Starts the app as the device does and runs it until the start screen offers its button.</summary>
+        protected static void StartGame()
+        {
+            Player.Scenes.Start();
+            RunUntil(() => SaveData.Instance != null && SaveData.Instance.Initialised && GameObject.Find("StartScreen/m_startButton") != null, 30f);
+        }
+
+        /// <summary>Closes the app and starts it again on the same data, as a player's second start.</summary>
+        protected static void RestartGame()
+        {
+            EngineHost.Reset();
+            PlayerPrefs.Reload();
+            StartGame();
+        }
+
+        /// <summary>Runs frames until the condition holds; fails the test after the given simulated seconds.</summary>
+        protected static void RunUntil(Func<bool> condition, float seconds)
+        {
+            float end = Time.time + seconds;
+            while (!condition())
+            {
+                Assert.True(Time.time < end, "timed out after " + seconds + " simulated seconds");
+                EngineHost.Frame();
+            }
+        }
+
         public void Dispose()
         {
             EngineHost.Reset();

@@ -7,7 +7,8 @@ namespace ZalviZo
 {
     /// <summary>
     /// Holds the player's Parse log-in state. The user of the last session is restored from the
-    /// device when the game starts; with none, log-in creates a new anonymous user. Log-in and
+    /// device when the game starts; with none, the player stays logged out until a log-in, which
+    /// creates a new anonymous user. Log-in and
     /// log-out run as coroutines, and the handlers of OnParseLoggedIn and OnParseLoggedOut run
     /// as coroutines inside them, one after another.
     /// </summary>
@@ -58,9 +59,16 @@ namespace ZalviZo
             ParseObject.RegisterSubclass<PlayerTutorialProgressModel>();
         }
 
+        /// <summary>
+        /// A user kept from an earlier session logs in again; a new player's user is only made by the
+        /// log-in that follows a Facebook log-in.
+        /// </summary>
         private void Start()
         {
-            StartCoroutine(LogIn());
+            if (ParseUser.CurrentUser != null)
+            {
+                StartCoroutine(LogIn());
+            }
         }
 
         /// <summary>
