@@ -31,7 +31,14 @@ namespace Player
             typeof(CommonUtils), typeof(EffectHelper), typeof(PoolManager), typeof(DownloadedTextureCache), typeof(MenuTutorialRunner),
             typeof(DebugPanelMediator), typeof(DebugData), typeof(BootstrapSceneLoader), typeof(TotaliserManager), typeof(StencilValueHolder),
             typeof(BoardStats), typeof(UIPopupManager), typeof(InputLayerInterface), typeof(HighlightableUI), typeof(AndroidFileStorageResolver),
-            typeof(AndroidPermissions), typeof(StandardFileSystem), typeof(DebugPanel), typeof(ConsoleWindow)
+            typeof(AndroidPermissions), typeof(StandardFileSystem), typeof(DebugPanel), typeof(ConsoleWindow), typeof(SpitfireGameObject),
+            typeof(LifeRegenController), typeof(BoostAndBonusRegenAndExpiryController), typeof(ReplenishLivesForNewUser), typeof(ParseLogOutHandler),
+            typeof(ServerCreditor), typeof(DeveloperMessageHandler), typeof(ConsumeLivesReceivedMessageHandler), typeof(LifeRequestsReceivedMessageHandler),
+            typeof(RequestLivesMessageHandler), typeof(InviteFaceboookFriendsMessageHandler), typeof(LikeUsOnFacebookMessageHandler),
+            typeof(FollowUsOnTwitterMessageHandler), typeof(AskForReviewMessageHandler), typeof(ConnectToFacebookMessageHandler),
+            typeof(FrequencyEvaluatorGameEventIncrementation), typeof(FunnyPictureReferenceSaver), typeof(GoogleAnalyticsProvider),
+            typeof(KamcordInit), typeof(PauseKamcordLifetime), typeof(LoadAudioScene), typeof(ShowMinimumValidVersionPopup),
+            typeof(MapTemplateLockConditionNotifications), typeof(CheckForWatchBrew), typeof(AndroidBackButtonShortcut)
         };
 
         public static void Build()
@@ -63,6 +70,7 @@ namespace Player
             Get<InputLayerInterface>(managers).SetItems("m_layerCameras",
                 new object[] { "m_layer", InputLayerInterface.InputLayer.PopupUI, "m_camera", camera.GetComponent<tk2dUICamera>() });
 
+            BuildTutorialCharacter(root.transform, Get<MenuTutorialRunner>(managers));
             BuildScreens(root.transform, managers);
             SceneKit.FillBlanks(root);
         }
@@ -75,6 +83,20 @@ namespace Player
         private static T Get<T>(Transform parent) where T : Component
         {
             return parent.GetComponentInChildren<T>(true);
+        }
+
+        /// <summary>The tutorial character with its speech bubble and continue button, hidden until a tutorial shows it.</summary>
+        private static void BuildTutorialCharacter(Transform root, MenuTutorialRunner runner)
+        {
+            CharacterDisplayController character = SceneKit.Add<CharacterDisplayController>(root, "TutorialCharacter");
+            GameObject figure = SceneKit.Add(character.transform, "Character");
+            tk2dUIItem continueButton = SceneKit.Add<tk2dUIItem>(character.transform, "m_continueButton");
+            figure.SetActive(false);
+            continueButton.gameObject.SetActive(false);
+            character.Set("m_characters", new[] { figure }).Set("m_characterRoot", figure.transform)
+                .Set("m_speechText", SceneKit.Add<tk2dTextMesh>(figure.transform, "m_speechText"))
+                .Set("m_continueButtonHierarchy", continueButton.gameObject);
+            runner.Set("m_tutorialCharacter", character).Set("m_continueButton", continueButton);
         }
 
         /// <summary>The screens the screen manager switches between; the start screen shows first.</summary>

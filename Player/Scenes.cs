@@ -15,6 +15,7 @@ namespace Player
         {
             EngineHost.RegisterScene(Splash, BuildSplash);
             EngineHost.RegisterScene("Bootstrap", Bootstrap.Build);
+            EngineHost.RegisterScene("AudioScene_Mobile", () => SceneKit.Add(null, "AudioScene_Mobile", typeof(WingroveAudio.WingroveRoot)));
             MapScenes.Register();
             Application.LoadLevel(Splash);
         }
