@@ -44,6 +44,7 @@ namespace Player
             }
 
             tk2dCamera camera = SceneKit.Add(root.transform, "UICamera", typeof(Camera), typeof(tk2dCamera), typeof(tk2dUICamera)).GetComponent<tk2dCamera>();
+            camera.GetComponent<Camera>().Set("m_cullingMask", ~(1 << MapScenes.MapLayer));
             Transform popupRoot = SceneKit.Add(root.transform, "Popups").transform;
 
             Get<BuildConfig>(managers).Set("m_selectedBuildProfile", new BuildProfile()).Set("m_debugPanel", Get<DebugPanel>(managers))
@@ -60,6 +61,7 @@ namespace Player
             Get<MusicSFXMuteSettings>(managers).Set("m_muteSFXEvent", "MUTE_SFX").Set("m_unmuteSFXEvent", "UNMUTE_SFX")
                 .Set("m_muteMusicEvent", "MUTE_MUSIC").Set("m_unmuteMusicEvent", "UNMUTE_MUSIC");
             Get<UIPopupManager>(managers).Set("m_popupRoot", popupRoot);
+            Get<CommonUtils>(managers).Set("m_genericMessagePopup", Popups.Message());
             Get<InputLayerInterface>(managers).SetItems("m_layerCameras",
                 new object[] { "m_layer", InputLayerInterface.InputLayer.PopupUI, "m_camera", camera.GetComponent<tk2dUICamera>() });
 

@@ -357,6 +357,10 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.ToList())
             {
                 go.m_destroyed = true;
+                foreach (Component c in go.m_components)
+                {
+                    c.m_destroyed = true;
+                }
             }
             s_objects.Clear();
             s_sceneBuilders.Clear();
@@ -367,6 +371,7 @@ namespace UnityEngine
             s_enabledState.Clear();
             s_started.Clear();
             LoadedScenes.Clear();
+            Resources.Forget();
             Coroutines.Clear();
             Time.Reset();
             QuitRequested = false;

@@ -228,9 +228,10 @@ namespace UnityEngine
 
         public static GameObject Find(string path)
         {
+            string fromRoot = path.TrimStart('/');
             foreach (GameObject go in EngineHost.SceneObjects())
             {
-                if (go.activeInHierarchy && (go.name == path || go.HierarchyPath().EndsWith("/" + path.TrimStart('/'))))
+                if (go.activeInHierarchy && (go.name == path || go.HierarchyPath() == fromRoot || go.HierarchyPath().EndsWith("/" + fromRoot)))
                 {
                     return go;
                 }

@@ -124,6 +124,13 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
+        /// <summary>Forgets the registered prefabs and the loaded assets (which may hold them): a fresh engine, for tests.</summary>
+        internal static void Forget()
+        {
+            s_registered.Clear();
+            s_loaded.Clear();
+        }
+
         /// <summary>Nothing to do: loaded assets are plain objects, which the garbage collector frees once unused.</summary>
         public static void UnloadUnusedAssets()
         {

@@ -1,0 +1,128 @@
+using System.IO;
+using Player;
+using UnityEngine;
+using Xunit;
+using ZalviZo;
+
+namespace Tests
+{
+    public class MapTests : GameTest
+    {
+        private readonly Commands m_commands = new Commands(TextWriter.Null);
+
+        private static void Boot()
+        {
+            Scenes.Start();
+            EngineHost.RunFor(5f);
+        }
+
+        private void Tap(string path, float waitSeconds = 1f)
+        {
+            m_commands.Run("tap " + path);
+            EngineHost.RunFor(waitSeconds);
+        }
+
+        private static string ActivePopupName()
+        {
+            UIPopUp popup = UIPopupManager.Instance.ActivePopup;
+            return popup == null ? null : popup.name;
+        }
+
+        /// <summary>A player who has completed the levels before the given one starts the game again.</summary>
+        private static void StartAtProgress(int currentLevel)
+        {
+            Boot();
+            for (int i = 0; i < currentLevel; i++)
+            {
+                SaveData.Instance.ProgressModel.LevelCompleted(new LevelReference(null, i), 100, 1);
+            }
+            SaveData.Instance.StatusModel.CurrentLevel = currentLevel;
+            SaveData.Instance.SaveModels(SaveData.SaveType.LocalOnly);
+            EngineHost.Reset();
+            PlayerPrefs.Reload();
+            Boot();
+        }
+
+        [Fact]
+        public void StartButtonOpensTheMapWhereTheCurrentLevelOffersItsPreGamePopup()
+        {
+            Boot();
+            Tap("StartScreen/m_startButton", 2f);
+
+            Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
+            Assert.Equal("1", Commands.Find("Area1Map/MapUI/MapContentHolder/0/Number").GetComponent<tk2dTextMesh>().text);
+
+            Tap("MapContentHolder/1");
+            Assert.Null(ActivePopupName());
+
+            Tap("MapContentHolder/0");
+            Assert.Equal("PreGamePopup(Clone)", ActivePopupName());
+            Tap("PreGamePopup(Clone)/CloseButton");
+            Assert.Null(ActivePopupName());
+        }
+
+        [Fact]
+        public void DraggingTheMapScrollsItWithinItsExtents()
+        {
+            Boot();
+            Tap("StartScreen/m_startButton", 2f);
+            Transform world = GameObject.Find("Area1Map/MapWorld").transform;
+            float before = world.position.z;
+
+            m_commands.Run("drag MapUI/MapScroller 0 -150");
+            EngineHost.RunFor(2f);
+            float after = world.position.z;
+            m_commands.Run("drag MapUI/MapScroller 0 -3000");
+            EngineHost.RunFor(2f);
+
+            Assert.True(after < before, "dragging down moves the map on, towards its later levels");
+            Assert.Equal(GameObject.Find("Area1Map/ExtentsNear").transform.position.z, world.position.z, 3);
+        }
+
+        [Fact]
+        public void AStartResumesInTheCurrentAreaAndItsGatesLeadBetweenAreas()
+        {
+            StartAtProgress(5);
+            Assert.Equal(new[] { Scenes.Splash, "Bootstrap", "Area2Map" }, EngineHost.LoadedScenes);
+            Tap("StartScreen/m_startButton", 2f);
+            Tap("DailyRewardPopup(Clone)/CollectButton", 2f);
+
+            Tap("MapContentHolder/WorldGate(Clone)/Gate/GateButton", 3f);
+            Assert.NotNull(GameObject.Find("Area1Map/MapUI/MapContentHolder/0"));
+            Tap("MapContentHolder/WorldGate(Clone)/Gate/GateButton", 3f);
+            Assert.NotNull(GameObject.Find("Area2Map/MapUI/MapContentHolder/5"));
+        }
+
+        [Fact]
+        public void FriendGateHoldsTheNextAreasFirstLevelButLetsASpenderThrough()
+        {
+            StartAtProgress(5);
+            Tap("StartScreen/m_startButton", 2f);
+            Tap("DailyRewardPopup(Clone)/CollectButton", 2f);
+
+            Tap("MapContentHolder/5");
+            Assert.Equal("FriendGateDisplayPopup(Clone)", ActivePopupName());
+            Tap("FriendGateDisplayPopup(Clone)/WaitButton");
+
+            SaveData.Instance.ProgressModel.TrackedPlayerSpendInDollars = 1.0;
+            Tap("MapContentHolder/5");
+            Assert.Equal("PreGamePopup(Clone)", ActivePopupName());
+        }
+
+        [Fact]
+        public void DailyRewardWhenDueIsCollectedBeforeTheMapOpens()
+        {
+            StartAtProgress(3);
+            int softCurrency = SaveData.Instance.StatusModel.SoftCurrency;
+
+            Tap("StartScreen/m_startButton", 2f);
+            Assert.Equal("DailyRewardPopup(Clone)", ActivePopupName());
+            Assert.Equal("StartScreen", UIScreenManager.Instance.ActiveScreen.name);
+            Tap("DailyRewardPopup(Clone)/CollectButton", 2f);
+
+            Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
+            Assert.Equal(softCurrency + 100, SaveData.Instance.StatusModel.SoftCurrency);
+            Assert.False(DailyRewardManager.Instance.GetIsDailyRewardAvailable());
+        }
+    }
+}
