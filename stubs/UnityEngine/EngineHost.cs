@@ -371,6 +371,7 @@ namespace UnityEngine
             s_enabledState.Clear();
             s_started.Clear();
             LoadedScenes.Clear();
+            Resources.Forget();
             Coroutines.Clear();
             Time.Reset();
             QuitRequested = false;
