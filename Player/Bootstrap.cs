@@ -41,6 +41,16 @@ namespace Player
             typeof(MapTemplateLockConditionNotifications), typeof(CheckForWatchBrew), typeof(AndroidBackButtonShortcut)
         };
 
+        /// <summary>The debug panel's elements, each drawn on its tab.</summary>
+        private static readonly Type[] s_debugPanelElements =
+        {
+            typeof(AlwaysShowTutorialsToggle), typeof(AwardCurrencyButtons), typeof(CompleteAllAreasButton), typeof(CompleteCurrentAreaButton),
+            typeof(DailyChallengeDebug), typeof(DeleteLocalDataButton), typeof(GoForwardOrBackOneLevelButtons), typeof(InvisibleDebugButtonsToggle),
+            typeof(LevelsCannotBeFailedToggle), typeof(PermanentUpgradesToggle), typeof(PurchasesAreFreeToggle), typeof(ReloadDownloadableAssets),
+            typeof(ResetAllAchievementsButton), typeof(SetInventoriesToZeroButtons), typeof(ShowDebugGUIToggle), typeof(UnlockAllBoostsAndCombosToggle),
+            typeof(UnlockAllLevelsToggle), typeof(WinLoseCurrentLevelButtons)
+        };
+
         public static void Build()
         {
             GameObject root = SceneKit.Add(null, "Bootstrap", typeof(GameFlowCoordinator));
@@ -54,9 +64,13 @@ namespace Player
             camera.GetComponent<Camera>().Set("m_cullingMask", ~(1 << MapScenes.MapLayer));
             Transform popupRoot = SceneKit.Add(root.transform, "Popups").transform;
 
-            Get<BuildConfig>(managers).Set("m_selectedBuildProfile", new BuildProfile()).Set("m_debugPanel", Get<DebugPanel>(managers))
+            BuildProfile profile = new BuildProfile();
+            profile.m_showDebugButton = true;
+            Get<BuildConfig>(managers).Set("m_selectedBuildProfile", profile).Set("m_debugPanel", Get<DebugPanel>(managers))
                 .Set("m_debugPanelMediator", Get<DebugPanelMediator>(managers)).Set("m_consoleWindow", Get<ConsoleWindow>(managers));
-            Get<DebugPanelMediator>(managers).Set("m_debugPanel", Get<DebugPanel>(managers)).Set("m_consoleWindow", Get<ConsoleWindow>(managers));
+            Get<DebugPanelMediator>(managers).Set("m_debugPanel", Get<DebugPanel>(managers)).Set("m_consoleWindow", Get<ConsoleWindow>(managers))
+                .Set("m_debugPanelElements", new System.Collections.Generic.List<DebugPanelElement>(
+                    SceneKit.Add(managers, "DebugPanelElements", s_debugPanelElements).GetComponents<DebugPanelElement>()));
             Get<FileSystem>(managers).Set("m_providers", new FileSystemProvider[] { Get<StandardFileSystem>(managers) });
             Material material = new Material(Shader.Find("Stencil"));
             Get<StencilValueHolder>(managers).Set("m_sourceMaterialStencil", material).Set("m_sourceMaterialLiquid", material)

@@ -6,7 +6,7 @@ namespace UnityEngine
     public static class GUI
     {
         private static readonly List<string> s_lines = new List<string>();
-        private static readonly HashSet<string> s_pressed = new HashSet<string>();
+        private static readonly HashSet<string> s_pressed = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The labels, buttons and toggles drawn in the last frame, in order.</summary>
         public static IReadOnlyList<string> LastFrame { get; private set; } = new List<string>();
