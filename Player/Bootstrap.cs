@@ -88,6 +88,10 @@ namespace Player
 
             BuildTutorialCharacter(root.transform, Get<MenuTutorialRunner>(managers));
             BuildScreens(root.transform, managers);
+            RewardsBuilder.Build(root.transform, managers);
+            InboxBuilder.Build(root.transform, managers);
+            ExtrasBuilder.Build(root.transform, managers);
+            MapLifeBuilder.Build(root.transform, managers);
             SceneKit.FillBlanks(root);
         }
 

@@ -88,6 +88,7 @@ namespace Player
             root.GetComponent<MapUIReferenceBreaker>().Set("m_levelNodePrefab", LevelNodePrefab())
                 .Set("m_playerMapAvatarPrefab", AvatarPrefab()).Set("m_changeWorldPrefab", WorldGatePrefab());
 
+            MapLifeBuilder.BuildMap(root.transform, mapUI.transform, sceneName);
             SceneKit.FillBlanks(root);
             OnMapLayer(mapUI.transform);
             OnMapLayer(uiCamera.transform);
@@ -225,6 +226,10 @@ namespace Player
             GameObject backHierarchy = SceneKit.Add(backToMain.transform, "BackHierarchy");
             backToMain.GetComponent<BackToMainWorldButton>().Set("m_backToMainLevelSetHierarchy", backHierarchy)
                 .Set("m_mainButton", Popups.Button(backHierarchy.transform, "BackButton", "Back"));
+
+            InboxBuilder.BuildHud(mapScreen, managers);
+            RewardsBuilder.BuildHud(mapScreen, managers);
+            ExtrasBuilder.BuildHud(mapScreen, managers);
 
             managers.parent.GetComponent<GameFlowCoordinator>().Set("m_preGamePopupPrefab", PreGamePopup())
                 .Set("m_livesPopupPrefab", livesPopup).Set("m_settingsPopupPrefab", SettingsPopup());
