@@ -18,5 +18,151 @@ namespace Player
         {
             return Make(typeof(DailyRewardPopup));
         }
+
+        /// <summary>The gem shop: one row per gem pack the store lists.</summary>
+        public static GameObject BuyHardCurrency()
+        {
+            GameObject receivedCurrency = ReceivedCurrency();
+            GameObject row = SceneKit.Prefab("GemPackRow", go =>
+            {
+                tk2dUIItem buy = ShopBuilder.Button(go.transform, "BuyButton", null);
+                GameObject banner = SceneKit.Add(go.transform, "Banner");
+                go.AddComponent<IAPProductItem>().Set("m_receivedMonehPopup", receivedCurrency)
+                    .Set("m_nameLabel", ShopBuilder.Text(go.transform, "Name")).Set("m_uiItem", buy)
+                    .Set("m_costLabel", buy.GetComponentInChildren<tk2dTextMesh>()).Set("m_text01", ShopBuilder.Text(go.transform, "Text01"))
+                    .Set("m_text02", ShopBuilder.Text(go.transform, "Text02")).Set("m_text03", ShopBuilder.Text(go.transform, "Text03"))
+                    .Set("m_bannerHierarchy", banner).Set("m_bannerText", ShopBuilder.Text(banner.transform, "Text"));
+            });
+            return Make(typeof(BuyHardCurrencyPopup), go =>
+            {
+                ShopBuilder.Text(go.transform, "Title", "Get More Gems");
+                GameObject needMoreGems = SceneKit.Add(go.transform, "NeedMoreGems");
+                ShopBuilder.Text(needMoreGems.transform, "Label", "You need more gems:");
+                go.GetComponent<BuyHardCurrencyPopup>().Set("m_productItemPrefab", row)
+                    .Set("m_productLayoutGrid", SceneKit.Add<LayoutGrid>(go.transform, "Packs"))
+                    .Set("m_closeButton", ShopBuilder.Button(go.transform, "CloseButton", "Close")).Set("m_needMoreGemsHierarchy", needMoreGems)
+                    .Set("m_gemsNeededDisplay", ShopBuilder.CostLabel(needMoreGems.transform, "GemsNeeded"))
+                    .Set("m_watchAdForGemsPopup", WatchAdForGems(receivedCurrency));
+            });
+        }
+
+        /// <summary>Offered when the player closes the gem shop without buying, if an ad is ready.</summary>
+        public static GameObject WatchAdForGems(GameObject receivedCurrency)
+        {
+            return Make(typeof(WatchAdForGemsPopup), go =>
+            {
+                ShopBuilder.Text(go.transform, "Title", "Watch a video for free gems?");
+                go.GetComponent<WatchAdForGemsPopup>().Set("m_receivedCurrencyPopup", receivedCurrency)
+                    .Set("m_uiItem", ShopBuilder.Button(go.transform, "WatchButton", "Watch")).Set("m_popup", go.GetComponent<UIPopUp>())
+                    .Set("m_closeButton", ShopBuilder.Button(go.transform, "CloseButton", "No Thanks"));
+            });
+        }
+
+        /// <summary>The player is short of beans: how many, and the gems that would make them up.</summary>
+        public static GameObject CannotAffordSoftCurrency()
+        {
+            return Make(typeof(CannotAffordSoftCurrencyPopup), go =>
+            {
+                ShopBuilder.Text(go.transform, "Title", "Not Enough Beans");
+                ShopBuilder.Text(go.transform, "MissingLabel", "Beans missing:");
+                ShopBuilder.Text(go.transform, "TopUpLabel", "Make them up with:");
+                go.GetComponent<CannotAffordSoftCurrencyPopup>().Set("m_missingSoftCurrencyDisplay", ShopBuilder.CostLabel(go.transform, "Missing"))
+                    .Set("m_topUpCostDisplay", ShopBuilder.CostLabel(go.transform, "TopUpCost"))
+                    .Set("m_topUpButton", ShopBuilder.Button(go.transform, "TopUpButton", "Top Up"))
+                    .Set("m_cancelButton", ShopBuilder.Button(go.transform, "CancelButton", "Cancel"));
+            });
+        }
+
+        public static GameObject ItemPurchased()
+        {
+            return Make(typeof(ItemPurchasedPopup), go =>
+            {
+                ShopBuilder.Text(go.transform, "Title", "Purchased!");
+                go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { ShopBuilder.Button(go.transform, "OkButton", "OK") });
+            });
+        }
+
+        public static GameObject ReceivedCurrency()
+        {
+            return Make(typeof(ReceivedCurrencyPopup), go =>
+            {
+                go.GetComponent<ReceivedCurrencyPopup>().Set("m_popup", go.GetComponent<UIPopUp>())
+                    .Set("m_titleTextMesh", ShopBuilder.Text(go.transform, "Title")).Set("m_namedTextTitleGems", "received_gems_title")
+                    .Set("m_namedTextTitleBeans", "received_beans_title").Set("m_costDisplayReceived", ShopBuilder.CostLabel(go.transform, "Amount"))
+                    .Set("m_uiItem", ShopBuilder.Button(go.transform, "OkButton", "OK"));
+            });
+        }
+
+        /// <summary>The generic message: one OK button, or confirm and cancel.</summary>
+        public static GameObject Message()
+        {
+            return Make(typeof(MessagePopup), go =>
+            {
+                GameObject oneButton = SceneKit.Add(go.transform, "OneButton");
+                GameObject twoButtons = SceneKit.Add(go.transform, "TwoButtons");
+                tk2dUIItem ok = ShopBuilder.Button(oneButton.transform, "OkButton", null);
+                tk2dUIItem confirm = ShopBuilder.Button(twoButtons.transform, "ConfirmButton", null);
+                tk2dUIItem cancel = ShopBuilder.Button(twoButtons.transform, "CancelButton", null);
+                go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { ok });
+                go.GetComponent<MessagePopup>().Set("m_titleTextMesh", ShopBuilder.Text(go.transform, "Title"))
+                    .Set("m_bodyTextMesh", ShopBuilder.Text(go.transform, "Body")).Set("m_layout1", oneButton).Set("m_layout2", twoButtons)
+                    .Set("m_okButton1", ok).Set("m_okButton1TextMesh", ok.GetComponentInChildren<tk2dTextMesh>())
+                    .Set("m_okButton2", confirm).Set("m_okButton2TextMesh", confirm.GetComponentInChildren<tk2dTextMesh>())
+                    .Set("m_cancelButton", cancel).Set("m_cancelButtonTextMesh", cancel.GetComponentInChildren<tk2dTextMesh>());
+            });
+        }
+
+        /// <summary>One regular shop pack in detail, with its buy button.</summary>
+        public static GameObject ShopItemDetail()
+        {
+            GameObject itemPurchased = ItemPurchased();
+            GameObject detail = SceneKit.Prefab("ShopItemDetail", go =>
+            {
+                GameObject purchase = SceneKit.Add(go.transform, "Purchase");
+                tk2dUIItem buy = ShopBuilder.Button(purchase.transform, "BuyButton", "Buy");
+                GameObject banner = SceneKit.Add(go.transform, "Banner");
+                go.AddComponent<ShopItemDetailDisplay>().Set("m_text01", ShopBuilder.Text(go.transform, "Title"))
+                    .Set("m_text02", ShopBuilder.Text(go.transform, "Description")).Set("m_text03", ShopBuilder.Text(go.transform, "Strikethrough"))
+                    .Set("m_purchaseUIItem", buy).Set("m_purchaseButtonHierarchy", purchase).Set("m_buyButton", buy.gameObject)
+                    .Set("m_costLabelDisplay", ShopBuilder.CostLabel(purchase.transform, "Cost"))
+                    .Set("m_purchasedMessage", ShopBuilder.Text(go.transform, "Purchased", "Purchased").gameObject)
+                    .Set("m_bannerHierarchy", banner).Set("m_bannerText", ShopBuilder.Text(banner.transform, "Text"))
+                    .Set("m_itemPurchasedPopup", itemPurchased);
+            });
+            return Make(typeof(ShopPopup), go =>
+            {
+                go.GetComponent<ShopPopup>().Set("m_itemDetailPrefab", detail).Set("m_layoutGrid", SceneKit.Add<LayoutGrid>(go.transform, "Pack"))
+                    .Set("m_dismissUiItem", ShopBuilder.Button(go.transform, "CloseButton", "Close"));
+            });
+        }
+
+        /// <summary>One offer in detail: its countdown, the price it replaces and its buy button.</summary>
+        public static GameObject ShopOffer()
+        {
+            GameObject itemPurchased = ItemPurchased();
+            GameObject detail = SceneKit.Prefab("OfferDetail", go =>
+            {
+                GameObject purchase = SceneKit.Add(go.transform, "Purchase");
+                GameObject previousCost = SceneKit.Add(go.transform, "WasCost");
+                GameObject previousPrice = SceneKit.Add(go.transform, "WasPrice");
+                GameObject banner = SceneKit.Add(go.transform, "Banner");
+                GameObject discountBanner = SceneKit.Add(go.transform, "DiscountBanner");
+                go.AddComponent<OfferDetailDisplay>().Set("m_text01", ShopBuilder.Text(go.transform, "Title"))
+                    .Set("m_text02", ShopBuilder.Text(go.transform, "Description")).Set("m_text03", ShopBuilder.Text(go.transform, "Strikethrough"))
+                    .Set("m_offerCountdown", ShopBuilder.Text(go.transform, "Countdown"))
+                    .Set("m_purchaseUIItem", ShopBuilder.Button(purchase.transform, "BuyButton", "Buy")).Set("m_purchaseButtonHierarchy", purchase)
+                    .Set("m_costLabelDisplay", ShopBuilder.CostLabel(purchase.transform, "Cost"))
+                    .Set("m_previousCostInGamePurchaseHierarchy", previousCost).Set("m_previousCostDisplay", ShopBuilder.CostLabel(previousCost.transform, "Cost"))
+                    .Set("m_previousCostIAPHierarchy", previousPrice).Set("m_previousCostActualMoneyTextMesh", ShopBuilder.Text(previousPrice.transform, "Price"))
+                    .Set("m_bannerHierarchy", banner).Set("m_bannerText", ShopBuilder.Text(banner.transform, "Text"))
+                    .Set("m_discountBannerHierarchy", discountBanner).Set("m_discountBannerText", ShopBuilder.Text(discountBanner.transform, "Text"))
+                    .Set("m_itemPurchasedPopup", itemPurchased);
+            });
+            return Make(typeof(ShopOfferPopUp), go =>
+            {
+                go.GetComponent<ShopOfferPopUp>().Set("m_offerItemPrefab", detail).Set("m_layoutGrid", SceneKit.Add<LayoutGrid>(go.transform, "Offer"))
+                    .Set("m_dismissUiItem", ShopBuilder.Button(go.transform, "CloseButton", "Close"));
+            });
+        }
     }
 }

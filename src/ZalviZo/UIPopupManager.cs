@@ -53,11 +53,13 @@ namespace ZalviZo
             TryShowNextPopup();
         }
 
-        /// <summary>Queues the popup ahead of any already waiting, so it is the next one shown.</summary>
+        /// <summary>
+        /// Queues the popup ahead of any already waiting, so it is the next one shown, on the next
+        /// update: a caller that dismisses the current popup after this does not dismiss this one.
+        /// </summary>
         public void AddPopupToFrontOfQueue(GameObject popupPrefab, UIPopupData data = null)
         {
             m_queue.Insert(0, new PopupRequest { Prefab = popupPrefab, Data = data });
-            TryShowNextPopup();
         }
 
         public void DismissCurrentPopup()

@@ -357,6 +357,11 @@ namespace UnityEngine
             foreach (GameObject go in s_objects.ToList())
             {
                 go.m_destroyed = true;
+                go.transform.m_destroyed = true;
+                foreach (Component c in go.m_components)
+                {
+                    c.m_destroyed = true;
+                }
             }
             s_objects.Clear();
             s_sceneBuilders.Clear();
