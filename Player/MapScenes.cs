@@ -227,6 +227,11 @@ namespace Player
             backToMain.GetComponent<BackToMainWorldButton>().Set("m_backToMainLevelSetHierarchy", backHierarchy)
                 .Set("m_mainButton", Popups.Button(backHierarchy.transform, "BackButton", "Back"));
 
+            GameObject offer = SceneKit.Add(mapScreen, "Offer", typeof(MapOfferButton));
+            GameObject offerHierarchy = SceneKit.Add(offer.transform, "OfferHierarchy");
+            offer.GetComponent<MapOfferButton>().Set("m_hierarchy", offerHierarchy).Set("m_uiItem", Popups.Button(offerHierarchy.transform, "OfferButton", "Offer"))
+                .Set("m_offerCountdown", SceneKit.Add<tk2dTextMesh>(offerHierarchy.transform, "Countdown")).Set("m_offerPopupPrefab", Popups.ShopOffer());
+
             InboxBuilder.BuildHud(mapScreen, managers);
             RewardsBuilder.BuildHud(mapScreen, managers);
             ExtrasBuilder.BuildHud(mapScreen, managers);
