@@ -17,13 +17,17 @@ namespace Player
         {
             // The main map template's lock condition names its gate's look by this path.
             Resources.Register("Map/FriendGate", FriendGatePrefab());
-            AllAreaData areas = Resources.Load<AllAreaData>("Areas/AllAreaData");
-            for (int i = 0; i < areas.GetNumAreas(); i++)
+            // The main level set's areas, and the event level set's.
+            foreach (string areaData in new[] { "Areas/AllAreaData", MapLifeBuilder.EventAreaData })
             {
-                AreaDefinition area = areas.GetArea(i);
-                string sceneName = SceneKit.Get<string>(area, "m_nameOfMapScene");
-                int numLevels = area.GetNumLevels();
-                EngineHost.RegisterScene(sceneName, () => BuildArea(sceneName, numLevels));
+                AllAreaData areas = Resources.Load<AllAreaData>(areaData);
+                for (int i = 0; i < areas.GetNumAreas(); i++)
+                {
+                    AreaDefinition area = areas.GetArea(i);
+                    string sceneName = SceneKit.Get<string>(area, "m_nameOfMapScene");
+                    int numLevels = area.GetNumLevels();
+                    EngineHost.RegisterScene(sceneName, () => BuildArea(sceneName, numLevels));
+                }
             }
         }
 

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the tap count and delay settings for the reload gesture; Update is empty.
+/// With the debug setting on, a quick run of taps (each within the delay of the last) reloads the
+/// downloaded assets.
 /// </summary>
 public class ReloadDownloadableAssetGesture : MonoBehaviour
 {
@@ -13,5 +14,16 @@ public class ReloadDownloadableAssetGesture : MonoBehaviour
 
 	public void Update()
     {
+		if (!Input.GetMouseButtonDown(0) || !SaveData.Instance.Initialised || !SaveData.Instance.SettingsModel.EnableRefreshGesture)
+		{
+			return;
+		}
+		m_clickCount = Time.time - m_lastClickTime > m_debugActivateTapDelay ? 1 : m_clickCount + 1;
+		m_lastClickTime = Time.time;
+		if (m_clickCount >= m_debugActivateNumberOfTaps)
+		{
+			m_clickCount = 0;
+			AssetVersionCatalogue.Instance.DebugReloadCurrentCachedAssets();
+		}
     }
 }

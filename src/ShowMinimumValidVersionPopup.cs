@@ -78,7 +78,7 @@ public class ShowMinimumValidVersionPopup : MonoBehaviour
 		{
 			float currentVersion = Singleton<VersionNumber>.Instance.GetVersionFloatingPointNumber();
 			
-			bool clientOutOfDate = currentVersion < minimumVersion;
+			bool clientOutOfDate = currentVersion < (float)minimumVersion;
 			if (clientOutOfDate)
 			{
 				DebugLog.Log("[ShowMinimumValidVersionPopup] Minimum Version: " + minimumVersion);

@@ -1,18 +1,64 @@
-// Stand-in for the Unity engine: legacy Animation that draws nothing but plays its named clips on the simulated clock, each for its length, then stops.
+// Stand-in for the Unity engine: legacy Animation that draws nothing but plays its named clips on the simulated clock, each for its length, then stops (or loops), sending the clips' events.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>A clip is known by its name and length only; the Player sets both when it builds a scene.</summary>
+    public enum WrapMode
+    {
+        Default = 0,
+        Once = 1,
+        Loop = 2
+    }
+
+    /// <summary>A message sent to the animated object when its clip's playing passes the time.</summary>
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+
+        public float time { get; set; }
+    }
+
+    /// <summary>A clip is known by its name, length, wrap mode and events; the Player sets them when it builds a scene.</summary>
     public class AnimationClip : Object
     {
         [SerializeField] private float m_length;
+        [SerializeField] private WrapMode m_wrapMode;
+        [SerializeField] private List<AnimationEvent> m_events = new List<AnimationEvent>();
 
         public float length
         {
             get { return m_length; }
             set { m_length = value; }
+        }
+
+        /// <summary>Loop plays the clip over and over; any other mode plays it once.</summary>
+        public WrapMode wrapMode
+        {
+            get { return m_wrapMode; }
+            set { m_wrapMode = value; }
+        }
+
+        public AnimationEvent[] events
+        {
+            get { return m_events.ToArray(); }
+        }
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            m_events.Add(evt);
+        }
+
+        /// <summary>Sends the events whose times lie in [from, to) (or [from, to] when the clip ends at to) to the object.</summary>
+        internal void SendEvents(GameObject target, float from, float to, bool includeEnd)
+        {
+            foreach (AnimationEvent evt in m_events)
+            {
+                if (evt.time >= from && (evt.time < to || (includeEnd && evt.time <= to)))
+                {
+                    target.SendMessage(evt.functionName, SendMessageOptions.DontRequireReceiver);
+                }
+            }
         }
     }
 
@@ -167,19 +213,33 @@ namespace UnityEngine
 
         private void Update()
         {
-            foreach (AnimationState state in m_states.Values)
+            foreach (AnimationState state in m_states.Values.ToList())
             {
                 if (!state.m_playing)
                 {
                     continue;
                 }
+                AnimationClip clip = state.m_clip;
+                float from = state.time;
                 state.time += Time.deltaTime * state.speed;
-                if (state.speed > 0f && state.time >= state.m_clip.length)
+                if (state.speed > 0f && state.time >= clip.length)
                 {
-                    // A finished clip keeps its end time, so a caller reading time sees it complete.
-                    state.time = state.m_clip.length;
-                    state.m_playing = false;
+                    if (clip.wrapMode == WrapMode.Loop && clip.length > 0f)
+                    {
+                        clip.SendEvents(gameObject, from, clip.length, false);
+                        from = 0f;
+                        state.time %= clip.length;
+                    }
+                    else
+                    {
+                        // A finished clip keeps its end time, so a caller reading time sees it complete.
+                        state.time = clip.length;
+                        state.m_playing = false;
+                        clip.SendEvents(gameObject, from, clip.length, true);
+                        continue;
+                    }
                 }
+                clip.SendEvents(gameObject, from, state.time, false);
             }
             if (m_queued.Count > 0 && !isPlaying)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: input that the Player sets (keys pressed for one frame, the touch position) and a phone held upright and still.
+// Stand-in for the Unity engine: input that the Player sets (keys pressed for one frame, a finger going down, the touch position) and a phone held upright and still.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,6 +31,7 @@ namespace UnityEngine
     public static class Input
     {
         private static readonly Dictionary<KeyCode, int> s_keyDownFrame = new Dictionary<KeyCode, int>();
+        private static int s_touchDownFrame = -1;
         private static readonly Gyroscope s_gyro = new Gyroscope();
 
         /// <summary>The touch (or mouse) position in pixels from the bottom left of the screen; the Player moves it.</summary>
@@ -51,6 +52,18 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return s_keyDownFrame.TryGetValue(key, out int frame) && frame == Time.frameCount;
+        }
+
+        /// <summary>The touch screen is the mouse's first button: true during the one frame after a finger went down.</summary>
+        public static bool GetMouseButtonDown(int button)
+        {
+            return button == 0 && s_touchDownFrame == Time.frameCount;
+        }
+
+        /// <summary>For the UI kit's input: a finger went down, so the first mouse button reads as pressed during the next frame.</summary>
+        public static void SetTouchDown()
+        {
+            s_touchDownFrame = Time.frameCount + 1;
         }
 
         /// <summary>For the Player: the key reads as pressed down during the next frame only.</summary>

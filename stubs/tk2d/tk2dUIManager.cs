@@ -114,6 +114,7 @@ public class tk2dUIManager : MonoBehaviour
         {
             return false;
         }
+        Input.SetTouchDown();
         m_pressedItem = item;
         m_pressPosition = screenPosition;
         m_touchPosition = screenPosition;
