@@ -63,11 +63,16 @@ namespace Player
                         Touch.Key(Arg(words, 1));
                         Frames(FramesAfterInput);
                         break;
+                    case "pause":
+                    case "resume":
+                        EngineHost.Broadcast("OnApplicationPause", words[0] == "pause");
+                        Frames(FramesAfterInput);
+                        break;
                     case "quit":
                         Application.Quit();
                         break;
                     default:
-                        m_out.WriteLine("error: unknown command '" + words[0] + "' (wait, screen, gui, press, tap, drag, type, key, quit)");
+                        m_out.WriteLine("error: unknown command '" + words[0] + "' (wait, screen, gui, press, tap, drag, type, key, pause, resume, quit)");
                         break;
                 }
             }

@@ -157,7 +157,7 @@ namespace Player
                 GameObject gate = SceneKit.Add(go.transform, "Gate");
                 tk2dUIItem button = Popups.Button(gate.transform, "GateButton", "Go");
                 go.GetComponent<WorldGate>().Set("m_gateHierarchy", gate).Set("m_uiItem", button);
-                Tracking(go, button.gameObject.AddComponent<Collider>());
+                Tracking(go, button.GetComponent<Collider>());
                 OnMapLayer(go.transform);
             }, typeof(TrackWorldToUISpace), typeof(WorldGate));
         }
@@ -321,6 +321,7 @@ namespace Player
                 VersionNumbersLabel version = SceneKit.Add<VersionNumbersLabel>(t, "Version");
                 version.Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(version.transform, "Text"));
                 go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(t, "CloseButton", "Close") });
+                ExtrasBuilder.AddToSettingsPopup(t);
             }, typeof(UIPopUp));
         }
 

@@ -14,10 +14,10 @@ namespace Player
             return SceneKit.Prefab(popup.Name, build, components);
         }
 
-        /// <summary>A button with its label.</summary>
+        /// <summary>A button with its label, and the collider that takes its touches (a lock turns it off).</summary>
         public static tk2dUIItem Button(Transform parent, string name, string label)
         {
-            tk2dUIItem button = SceneKit.Add<tk2dUIItem>(parent, name);
+            tk2dUIItem button = SceneKit.Add(parent, name, typeof(tk2dUIItem), typeof(Collider)).GetComponent<tk2dUIItem>();
             SceneKit.Add<tk2dTextMesh>(button.transform, "Label").text = label;
             return button;
         }

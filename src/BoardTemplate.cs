@@ -186,6 +186,12 @@ public class BoardTemplate : ScriptableObject
     public BoardTutorialRunner.TutorialStep[] m_tutorialSteps;
 
     /// <summary>
+    /// The menu tutorial shown over the level's pre-game popup the first time it is offered; none when unset.
+    /// </summary>
+    [SerializeField]
+    public MenuTutorial m_menuTutorial;
+
+    /// <summary>
     /// The asset's name, which is unique among the levels.
     /// </summary>
     public string GetId()

@@ -85,13 +85,14 @@ public class MenuTutorialRunner : Singleton<MenuTutorialRunner>
 
     /// <summary>
     /// Silently ignores a null tutorial, a null id or one already marked complete in save data;
-    /// nothing here marks it complete.
+    /// a tutorial that starts is marked complete, so it shows once.
     /// </summary>
     public void ShowTutorial(MenuTutorial mt)
     {
         if (mt != null && mt.GetId() != null && !SaveData.Instance.TutorialProgressModel.GetIsTutorialComplete(mt.GetId()))
         {
             m_currentMenuTutorial = mt;
+            SaveData.Instance.TutorialProgressModel.MarkTutorialAsComplete(mt.GetId());
             StartCoroutine(DoTutorial());
         }
     }

@@ -28,6 +28,7 @@ public class PreGamePopup : MonoBehaviour
 		{
 			StartCoroutine(m_scoreDisplay.DisplayStars(SelectedLevel.Instance.Get().GetBoard()));
 		}
+		MenuTutorialRunner.Instance.ShowTutorial(SelectedLevel.Instance.Get().GetBoard()?.m_menuTutorial);
 	}
 
 	private void PlayLevel()

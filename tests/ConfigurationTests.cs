@@ -28,7 +28,8 @@ namespace Tests
 
             RunUntil(() => error != null, 30f);
 
-            Assert.Equal(0, SpitfireGameObject.Instance.QueueExecutor.GetRequestsOut());
+            // The analytics events sent meanwhile go the same way: every request is dropped in the end.
+            RunUntil(() => SpitfireGameObject.Instance.QueueExecutor.GetRequestsOut() == 0, 30f);
         }
     }
 }

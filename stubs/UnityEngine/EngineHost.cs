@@ -342,12 +342,18 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends a message to every live, enabled behaviour (for OnApplicationPause and OnApplicationQuit).</summary>
+        /// <summary>
+        /// Sends a message to every live, enabled behaviour (for OnApplicationPause and OnApplicationQuit); a
+        /// handler written as a coroutine runs as one.
+        /// </summary>
         public static void Broadcast(string message, object value)
         {
             foreach (Behaviour b in LiveBehaviours())
             {
-                Messages.Call(b, message, value);
+                if (Messages.Call(b, message, value) is IEnumerator routine && b is MonoBehaviour mb)
+                {
+                    mb.StartCoroutine(routine);
+                }
             }
         }
 
