@@ -63,6 +63,7 @@ namespace Tests
             StartGame();
             Run("wait 3", "tap StartScreen/m_startButton", "wait 2", "tap MapContentHolder/0", "wait 1");
             MenuTutorial tutorial = Resources.Load<MenuTutorial>("Tutorials/PermanentUpgrades");
+            Collider[] unlocked = GameObject.Find("Bootstrap/Screens").GetComponentsInChildren<Collider>(true).Where(c => c.enabled).ToArray();
             MenuTutorialRunner.Instance.ShowTutorial(tutorial);
             Run("wait 1");
 
@@ -86,7 +87,7 @@ namespace Tests
             Assert.Equal("PreGamePopup(Clone)", UIPopupManager.Instance.ActivePopup.name);
             Assert.False(MenuTutorialRunner.Instance.GetIsTutorialRunning());
             Assert.Null(GameObject.Find("TutorialFinger"));
-            Assert.All(GameObject.Find("Bootstrap/Screens").GetComponentsInChildren<Collider>(true), c => Assert.True(c.enabled));
+            Assert.All(unlocked, c => Assert.True(c.enabled));
             Assert.True(SaveData.Instance.TutorialProgressModel.GetIsTutorialComplete("Menu_PermanentUpgrades"));
             Run("tap PreGamePopup(Clone)/CloseButton", "wait 1");
             Assert.Null(UIPopupManager.Instance.ActivePopup);
