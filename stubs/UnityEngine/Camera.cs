@@ -39,6 +39,18 @@ namespace UnityEngine
             get { return m_cullingMask; }
         }
 
+        public bool orthographic
+        {
+            get { return m_orthographic; }
+            set { m_orthographic = value; }
+        }
+
+        public float orthographicSize
+        {
+            get { return m_orthographicSize; }
+            set { m_orthographicSize = value; }
+        }
+
         public float nearClipPlane
         {
             get { return m_nearClipPlane; }

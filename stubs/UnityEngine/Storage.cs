@@ -152,6 +152,14 @@ namespace UnityEngine
             {
                 return cached;
             }
+            // One asset a path, whatever type it is asked for as: a piece type loaded as a Harvestable is the same piece type.
+            foreach (KeyValuePair<string, Object> loadedAsset in s_loaded)
+            {
+                if (loadedAsset.Key.EndsWith(":" + path) && loadedAsset.Value is ScriptableObject && type.IsInstanceOfType(loadedAsset.Value))
+                {
+                    return loadedAsset.Value;
+                }
+            }
             Object loaded = LoadFile(path, type);
             if (loaded != null)
             {

@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit: the kit's camera (found by the layer its Camera views, extents from the screen size) and the UI camera whose enabled state gates input.
+// Stand-in for 2D Toolkit: the kit's camera (found by the layer its Camera views, extents from the screen size, one world unit a pixel) and the UI camera whose enabled state gates input.
 using UnityEngine;
 
 public class tk2dCamera : MonoBehaviour
@@ -14,6 +14,17 @@ public class tk2dCamera : MonoBehaviour
             }
         }
         return null;
+    }
+
+    /// <summary>The kit draws pixel-perfect: its Camera is orthographic, one world unit a screen pixel.</summary>
+    private void Awake()
+    {
+        Camera camera = GetComponent<Camera>();
+        if (camera != null)
+        {
+            camera.orthographic = true;
+            camera.orthographicSize = Screen.height * 0.5f;
+        }
     }
 
     /// <summary>The area the camera shows: the whole screen, in pixels.</summary>
