@@ -40,12 +40,7 @@ namespace Player
             SceneKit.Add<BoardEffects>(managers, "BoardEffects").SetItems("m_effects", Effects(effect));
             AchievementBanners(root, managers);
 
-            // The team gather levels: the daily challenge's level set.
-            Get<AreaDataManager>(managers).Set("m_builtInAreaData", new[] { new AllAreaDataReference(null) { ResourcePath = "Areas/DailyChallengeAreaData" } });
             Get<DailyChallengeManager>(managers).Set("m_builtInMultiplayerLevels", Load<MapTemplate>("Areas/DailyChallengeMapTemplate"));
-            CharacterDisplayController character = root.GetComponentInChildren<CharacterDisplayController>(true);
-            SceneKit.Add<BoardTutorialRunner>(managers, "BoardTutorialRunner").Set("m_board", board.GetComponent<GameBoard>())
-                .Set("m_tutorialCharacter", character).Set("m_continueButton", character.GetComponentInChildren<tk2dUIItem>(true));
             SceneKit.FillBlanks(board.gameObject);
             SceneKit.FillBlanks(gameScreen.gameObject);
         }
@@ -199,9 +194,7 @@ namespace Player
             hud.GetComponent<InGameBoostController>().Set("m_boardController", gameBoard).Set("m_rechargeOrPurchaseBoostPopup", rechargePopup)
                 .Set("m_gemDisplayShowDelay", 0.1f).Set("m_gemDisplayWaitDelay", 1f);
 
-            GameObject settingsPopup = Popups.Make(typeof(InGameSettingsPopup), go => go.GetComponent<InGameSettingsPopup>()
-                .Set("m_giveUpButton", Popups.Button(go.transform, "GiveUpButton", "Quit level")));
-            Dismissable(settingsPopup, "CloseButton", "Resume");
+            GameObject settingsPopup = ExtrasBuilder.InGameSettingsPopup();
             tk2dUIItem settings = Popups.Button(gameScreen, "SettingsButton", "Settings");
             settings.gameObject.AddComponent<ShowInGameSettingsPopupButton>().Set("m_uiItem", settings).Set("m_inGameSettingsPopup", settingsPopup);
         }
@@ -209,7 +202,6 @@ namespace Player
         private static T BoostButton<T>(Transform parent, string name, string label, BoostType type) where T : InGameBoost
         {
             tk2dUIItem button = Popups.Button(parent, name, label);
-            button.gameObject.AddComponent<Collider>();
             T boost = button.gameObject.AddComponent<T>().Set("m_boostType", type);
             button.gameObject.AddComponent<UseInGameBoostButton>().Set("m_uiItem", button).Set("m_boost", boost).Set("m_boostType", type)
                 .Set("m_costLabel", CostLabel(button.transform, "Cost")).Set("m_freeHierarchy", Text(button.transform, "Free", "free").gameObject)
@@ -287,8 +279,6 @@ namespace Player
                 gathered.Set("m_countText", Text(gathered.transform, "Count", ""));
                 tk2dUIItem accept = Popups.Button(t, "AcceptButton", "Collect");
                 tk2dUIItem retry = Popups.Button(t, "TryAgainButton", "Try again");
-                accept.gameObject.AddComponent<Collider>();
-                retry.gameObject.AddComponent<Collider>();
                 go.GetComponent<TeamplayRewardDisplayController>().Set("m_gatherDetails", gathered).Set("m_popup", go.GetComponent<UIPopUp>())
                     .Set("m_acceptRewardUiItem", accept).Set("m_acceptRewardSprite", accept.gameObject.AddComponent<tk2dSlicedSprite>())
                     .Set("m_tryAgainUiItem", retry).Set("m_tryAgainSprite", retry.gameObject.AddComponent<tk2dSlicedSprite>())

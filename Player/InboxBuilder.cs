@@ -93,7 +93,6 @@ namespace Player
         {
             tk2dUIItem button = Popups.Button(parent, name, label);
             button.gameObject.AddComponent<MeshRenderer>();
-            button.gameObject.AddComponent<Collider>();
             button.gameObject.AddComponent<tk2dSlicedSprite>();
             return button;
         }

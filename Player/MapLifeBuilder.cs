@@ -24,7 +24,11 @@ namespace Player
 
             SceneKit.Add<SetLiquidAngle>(managers, "SetLiquidAngle");
             SceneKit.Add<TappableImpRegenController>(managers, "TappableImpRegenController");
-            Get<AreaDataManager>(managers).Set("m_builtInAreaData", new[] { new AllAreaDataReference(null) { ResourcePath = EventAreaData } });
+            Get<AreaDataManager>(managers).Set("m_builtInAreaData", new[]
+            {
+                new AllAreaDataReference(null) { ResourcePath = "Areas/DailyChallengeAreaData" },
+                new AllAreaDataReference(null) { ResourcePath = EventAreaData }
+            });
             Get<ShowMinimumValidVersionPopup>(managers).Set("m_clientOutOfDatePopup", ClientOutOfDatePopup());
             Get<CheckForWatchBrew>(managers).Set("m_brewReceivedPopup", WatchBrewPopup());
         }
@@ -134,7 +138,7 @@ namespace Player
                 go.GetComponent<ImpTapHandler>().Set("m_tappableHierarchy", tappable).Set("m_uiItem", button)
                     .Set("m_trackWorldToUISpace", go.GetComponent<TrackWorldToUISpace>());
                 go.GetComponent<TrackWorldToUISpace>().Set("m_alphaCutOffDistance", 80f).Set("m_maxDistance", 120f)
-                    .Set("m_colliders", new[] { button.gameObject.AddComponent<Collider>() }).Set("m_scaleNode", go.transform)
+                    .Set("m_colliders", new[] { button.GetComponent<Collider>() }).Set("m_scaleNode", go.transform)
                     .Set("m_scaleToDistanceCurve", new AnimationCurve(new Keyframe(0f, 1f)));
                 OnMapLayer(go.transform);
             }, typeof(TrackWorldToUISpace), typeof(ImpTapHandler));
