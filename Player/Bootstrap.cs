@@ -92,6 +92,7 @@ namespace Player
             InboxBuilder.Build(root.transform, managers);
             ExtrasBuilder.Build(root.transform, managers);
             MapLifeBuilder.Build(root.transform, managers);
+            FacebookBuilder.Build(root.transform, managers);
             SceneKit.FillBlanks(root);
         }
 

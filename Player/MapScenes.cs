@@ -239,6 +239,7 @@ namespace Player
             InboxBuilder.BuildHud(mapScreen, managers);
             RewardsBuilder.BuildHud(mapScreen, managers);
             ExtrasBuilder.BuildHud(mapScreen, managers);
+            FacebookBuilder.BuildHud(mapScreen, managers);
 
             managers.parent.GetComponent<GameFlowCoordinator>().Set("m_preGamePopupPrefab", PreGamePopup())
                 .Set("m_livesPopupPrefab", livesPopup).Set("m_settingsPopupPrefab", SettingsPopup());
