@@ -24,6 +24,15 @@ namespace Player
             {
                 return;
             }
+            if (t.GetComponent<Renderer>() != null && !t.GetComponent<Renderer>().enabled)
+            {
+                // A renderer switched off draws nothing of its own object; its children draw themselves.
+                foreach (Transform child in t)
+                {
+                    Walk(child, rows);
+                }
+                return;
+            }
             tk2dTextMesh text = t.GetComponent<tk2dTextMesh>();
             tk2dUIItem button = t.GetComponent<tk2dUIItem>();
             if (button != null && button.enabled && t.GetComponent<GameBoardSpace>() == null)

@@ -63,6 +63,7 @@ public class AchievementsAPI : Singleton<AchievementsAPI>
 
 	public void SynchroniseAchievements()
 	{
+		Singleton<GameCenterAPI>.Instance.TrySynchroniseAchievements();
 	}
 
 	public void HandleAchievementProgressUpdated(AchievementInstance achievement)
@@ -71,6 +72,7 @@ public class AchievementsAPI : Singleton<AchievementsAPI>
 
 	public void ShowNativeAchievementUI()
 	{
+		Singleton<GameCenterAPI>.Instance.ShowGameCenterAchievements();
 	}
 
 	public void HandleAchievementComplete(AchievementInstance achievement)

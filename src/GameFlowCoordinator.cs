@@ -70,6 +70,7 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		m_loadingAlreadyVisitedArea = true;
 		Application.LoadLevel(area.GetCurrentlySelectedAreaDefinition().GetSceneName());
 		m_initialLoadComplete = true;
+		GameCenterAPI.Instance.Initialise();
 	}
 
 	public bool IsInitialLoadComplete()
@@ -348,11 +349,12 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		m_gameBoard.TearDown();
 		m_roundRunning = false;
 		m_mainPartOfRoundOver = false;
-		SessionData.Instance.GetCurrentLevelSessionData().ResetDataOnLevelEnd();
+		// The round's listeners (achievements, analytics) read its session data, so it is cleared after them.
 		if (OnRoundExit != null)
 		{
 			OnRoundExit();
 		}
+		SessionData.Instance.GetCurrentLevelSessionData().ResetDataOnLevelEnd();
 	}
 
 	/// <summary>
@@ -391,6 +393,10 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		{
 			yield return StartCoroutine(MapSequenceController.Instance.DoLevelCompleteSequence());
 		}
+		// Back on the map: a team play feature that the progress opened is introduced, then the banners of
+		// achievements completed as the round ended show.
+		yield return StartCoroutine(TeamplayUnlockHandler.Instance.TryShowTeamPlayTutorial(level));
+		yield return StartCoroutine(AchievementsAPI.Instance.ShowPendingAchievementBannersCoroutine());
 	}
 
 	/// <summary>

@@ -33,6 +33,16 @@ public class LevelReference
     }
 
     /// <summary>
+    /// A board outside the level sets (today's daily challenge): it keeps its board and is not
+    /// tracked in progress or analytics.
+    /// </summary>
+    public LevelReference(BoardTemplate board)
+    {
+        m_boardTemplate = board;
+        m_gotAtVersion = int.MaxValue;
+    }
+
+    /// <summary>
     /// Rebuilds when nothing is cached or the asset version has moved past the one the cache was
     /// built at.
     /// </summary>

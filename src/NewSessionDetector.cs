@@ -78,8 +78,9 @@ public class NewSessionDetector : Singleton<NewSessionDetector>
 			HandleNewSessionStarted();
 		}
 
-		// Checked independently of the session threshold above.
-		if (elapsedTime.TotalDays > 0 && OnNewDaySessionStart != null)
+		// Checked independently of the session threshold above: the session ended on an earlier
+		// UTC day (the daily challenge's days).
+		if (sessionEndTime.Date < DateTime.UtcNow.Date && OnNewDaySessionStart != null)
 		{
 			OnNewDaySessionStart();
 		}

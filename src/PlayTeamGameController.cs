@@ -41,7 +41,17 @@ public class PlayTeamGameController : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// Plays today's board, once a day: the boost picked here goes on the session, the popup closes
+	/// and the round begins.
+	/// </summary>
 	private void HandlePlayGame() {
+		if (ZalviZo.Singleton<DailyChallengeManager>.Instance.GetTodaysLevelWasPlayed()) {
+			return;
+		}
+		ZalviZo.Singleton<SessionData>.Instance.GetCurrentLevelSessionData().SetPreGameBoostForCurrentAttempt(m_boostSelectionController.GetSelectedBoost());
+		m_popup.DismissPopup();
+		ZalviZo.Singleton<GameFlowCoordinator>.Instance.SelectLevel(new LevelReference(ZalviZo.Singleton<DailyChallengeManager>.Instance.GetTodaysLevel()), true);
 	}
 
 	private void HandleDismiss() {

@@ -23,7 +23,8 @@ public class ShowDailyChallengeScreenController : Singleton<ShowDailyChallengeSc
 
 	/// <summary>
 	/// Shows the unavailable popup when the feature is locked, or when the player is authenticated
-	/// but offline or without remote data. Unauthenticated players pass without any check.
+	/// but offline or without remote data. Unauthenticated players pass without any check, and
+	/// a player who passes sees today's challenge.
 	/// </summary>
 	public IEnumerator TryOpen() {
 		bool error = true; 
@@ -52,6 +53,8 @@ public class ShowDailyChallengeScreenController : Singleton<ShowDailyChallengeSc
 			string body = Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_dailyChallengeUnavailableBody);
 			string button = Singleton<LanguageProvider>.Instance.GetNamedTextImmediate(m_dailyChallengeUnavailableButton);
 			Singleton<CommonUtils>.Instance.ShowGenericPopupNext(title, body, button, null);
+		} else {
+			UIPopupManager.Instance.DisplayPopup(m_preTeamGamePopup);
 		}
 	}
 }

@@ -14,10 +14,11 @@ public class ShowGameCenterButtonController : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Clicks are subscribed but do nothing.
+    /// Opens the platform's own achievements screen.
     /// </summary>
     void HandleClick()
     {
+        ZalviZo.Singleton<AchievementsAPI>.Instance.ShowNativeAchievementUI();
     }
 
 }

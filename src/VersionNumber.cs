@@ -2,17 +2,17 @@ using UnityEngine;
 using ZalviZo;
 
 /// <summary>
-/// The app's own version, major.minor with the minor shown as three digits (1.808). Saved models
+/// The app's own version, major.minor with the minor shown as three digits (2.318). Saved models
 /// record it so later versions can tell which layout a file was written with; increase it when a
 /// saved model changes.
 /// </summary>
 public class VersionNumber : Singleton<VersionNumber>
 {
 	[SerializeField]
-	private int m_majorVersion = 1;
+	private int m_majorVersion = 2;
 
 	[SerializeField]
-	private int m_minorVersion = 808;
+	private int m_minorVersion = 318;
 
 	public int GetMajorVersion()
 	{
@@ -25,7 +25,7 @@ public class VersionNumber : Singleton<VersionNumber>
 	}
 
 	/// <summary>
-	/// For example "1.808".
+	/// For example "2.318".
 	/// </summary>
 	public string GetVersionString()
 	{
@@ -33,7 +33,7 @@ public class VersionNumber : Singleton<VersionNumber>
 	}
 
 	/// <summary>
-	/// The version as one number for ordering, for example 1.808f.
+	/// The version as one number for ordering, for example 2.318f.
 	/// </summary>
 	public float GetVersionFloatingPointNumber()
 	{

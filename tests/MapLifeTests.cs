@@ -47,8 +47,8 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(2.0, true)]
-        [InlineData(1.808, false)]
+        [InlineData(3.0, true)]
+        [InlineData(2.318, false)]
         [InlineData(1.5, false)]
         public void OnlyAVersionBelowTheConfigMinimumIsAskedToUpdate(double minimumVersion, bool outOfDate)
         {

@@ -140,6 +140,12 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        /// <summary>The first live object of the type, also on inactive objects when asked.</summary>
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
+        {
+            return (T)FindObjectsOfType(typeof(T), includeInactive).FirstOrDefault();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
             return FindObjectsOfType(type).FirstOrDefault();
@@ -152,10 +158,15 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
+            return FindObjectsOfType(type, false);
+        }
+
+        public static Object[] FindObjectsOfType(Type type, bool includeInactive)
+        {
             List<Object> found = new List<Object>();
             foreach (GameObject go in EngineHost.SceneObjects())
             {
-                if (!go.activeInHierarchy)
+                if (!includeInactive && !go.activeInHierarchy)
                 {
                     continue;
                 }
