@@ -115,7 +115,7 @@ namespace Player
                 .Set("m_dailyRewardPopup", Popups.DailyReward());
 
             MapScenes.BuildHud(SceneKit.Add(screens, "MapScreen", typeof(UIScreen)).transform, managers);
-            GameScreenBuilder.Build(SceneKit.Add(screens, "GameScreen", typeof(UIScreen), typeof(GameScreen)).transform, managers);
+            GameScreenBuilder.Build(SceneKit.Add(screens, "GameScreen", typeof(GameScreen)).transform, managers);
             ShopBuilder.Build(screens, managers);
         }
     }

@@ -111,7 +111,7 @@ namespace Player
 
             // The targets of the level's rule: only the part for the rule in play shows.
             Transform targets = SceneKit.Add<GameModeDisplay>(gameScreen, "Targets").transform;
-            GameObject targetPrefab = SceneKit.Prefab("Target", go => go.GetComponent<HarvestTypeDetails>()
+            GameObject targetPrefab = SceneKit.Prefab("Target", go => go.GetComponent<HarvestTypeDetails>().Set("m_collectEffectPrefab", effect)
                 .Set("m_countText", Text(go.transform, "Count", "")).Set("m_completeHierarchy", Text(go.transform, "Done", "done").gameObject), typeof(HarvestTypeDetails));
             GameObject harvest = SceneKit.Add(targets, "HarvestTargets", typeof(ShowHarvestDetails), typeof(LayoutGrid), typeof(ShowAndHideBasedOnOrientation));
             harvest.GetComponent<ShowHarvestDetails>().Set("m_harvestDetailsPrefab", targetPrefab).Set("m_layoutGrid", harvest.GetComponent<LayoutGrid>())
@@ -131,6 +131,9 @@ namespace Player
                 t.gameObject.SetActive(false);
             }
             gameScreen.GetComponent<GameScreen>().Set("m_gameModeDisplay", targets.GetComponent<GameModeDisplay>());
+            tk2dCamera camera = gameScreen.root.GetComponentInChildren<tk2dCamera>(true);
+            harvest.GetComponent<ShowAndHideBasedOnOrientation>().Set("m_camera", camera);
+            order.GetComponent<ShowAndHideBasedOnOrientation>().Set("m_camera", camera);
             Get<GameRuleMultiPlayGather>(rules).Set("m_gatherDetails", gather).Set("m_rewardPopup", TeamplayRewardPopup());
 
             ComboCauldronCharacter cauldron = SceneKit.Add<ComboCauldronCharacter>(gameScreen, "ComboCauldron");
@@ -148,6 +151,14 @@ namespace Player
                 .Set("m_effectTypes", new[] { BoardEffects.EffectType.StripedHorizontal, BoardEffects.EffectType.StripedVertical, BoardEffects.EffectType.Glowing })
                 .Set("m_maxAtOnce", 3).Set("m_showHierarchy", banner).Set("m_scoringSystem", board.GetComponent<ScoreCalculator>());
 
+            // The imp of the colour boost chosen before the round.
+            Transform imps = SceneKit.Add<ActivePieceBiasBoostsDisplay>(gameScreen, "ActiveBoost").transform;
+            imps.GetComponent<ActivePieceBiasBoostsDisplay>().Set("m_gameScreen", gameScreen.GetComponent<GameScreen>()).SetItems("m_linkedImps",
+                Array.ConvertAll(new[] { "Red", "Orange", "Yellow", "Green", "Blue", "Purple", "White" }, colour => new object[]
+                {
+                    "m_imp", Text(imps, colour + "Imp", colour + " boost").gameObject,
+                    "m_forPieceType", new PieceTypeReference(null) { ResourcePath = "PieceTypes/" + colour + "Piece" }
+                }));
             SoftCurrencyEarnedThisRoundDisplayController earned = SceneKit.Add<SoftCurrencyEarnedThisRoundDisplayController>(gameScreen, "BeansEarned");
             earned.Set("m_softCurrencyValueText", earned.gameObject.AddComponent<tk2dTextMesh>());
             StatusBar(gameScreen);
@@ -199,8 +210,18 @@ namespace Player
             hud.GetComponent<InGameBoostController>().Set("m_boardController", gameBoard).Set("m_rechargeOrPurchaseBoostPopup", rechargePopup)
                 .Set("m_gemDisplayShowDelay", 0.1f).Set("m_gemDisplayWaitDelay", 1f);
 
-            GameObject settingsPopup = Popups.Make(typeof(InGameSettingsPopup), go => go.GetComponent<InGameSettingsPopup>()
-                .Set("m_giveUpButton", Popups.Button(go.transform, "GiveUpButton", "Quit level")));
+            GameObject settingsPopup = Popups.Make(typeof(InGameSettingsPopup), go =>
+            {
+                Transform t = go.transform;
+                tk2dUIToggleButton music = Toggle(t, "MusicToggle", "Music");
+                tk2dUIToggleButton sound = Toggle(t, "SoundToggle", "Sound");
+                tk2dUIToggleButton hints = Toggle(t, "HintsToggle", "Hints");
+                music.gameObject.AddComponent<MusicToggleButtonController>().Set("m_toggle", music).Set("m_music", true);
+                sound.gameObject.AddComponent<MusicToggleButtonController>().Set("m_toggle", sound).Set("m_music", false);
+                hints.gameObject.AddComponent<HintsToggleButtonController>().Set("m_toggle", hints);
+                go.GetComponent<InGameSettingsPopup>().Set("m_musicToggle", music).Set("m_sfxToggle", sound).Set("m_hintToggle", hints)
+                    .Set("m_giveUpButton", Popups.Button(t, "GiveUpButton", "Quit level"));
+            });
             Dismissable(settingsPopup, "CloseButton", "Resume");
             tk2dUIItem settings = Popups.Button(gameScreen, "SettingsButton", "Settings");
             settings.gameObject.AddComponent<ShowInGameSettingsPopupButton>().Set("m_uiItem", settings).Set("m_inGameSettingsPopup", settingsPopup);
@@ -274,7 +295,7 @@ namespace Player
                     .Set("m_starScoreTexts", new[] { Text(stars, "Score1", ""), Text(stars, "Score2", ""), Text(stars, "Score3", "") });
                 go.GetComponent<LosePopup>().Set("m_backToMapButton", Popups.Button(t, "MapButton", "Back to map"))
                     .Set("m_retryLevelButton", Popups.Button(t, "RetryButton", "Retry")).Set("m_scoreDisplay", stars.GetComponent<ScoreDisplay>())
-                    .Set("m_loseStringTextMesh", Text(t, "Reason", "")).Set("m_softCurrencyEarnedDisplay", Text(t, "BeansEarned", "beans earned").gameObject);
+                    .Set("m_loseStringTextMesh", Text(t, "Reason", "")).Set("m_softCurrencyEarnedDisplay", Text(t, "BeansEarned", "Beans earned!").gameObject);
             });
         }
 
@@ -358,6 +379,13 @@ namespace Player
         private static void Dismissable(GameObject popup, string name, string label)
         {
             popup.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(popup.transform, name, label) });
+        }
+
+        private static tk2dUIToggleButton Toggle(Transform parent, string name, string label)
+        {
+            tk2dUIToggleButton toggle = SceneKit.Add(parent, name, typeof(tk2dUIItem), typeof(tk2dUIToggleButton)).GetComponent<tk2dUIToggleButton>();
+            Text(toggle.transform, "Label", label);
+            return toggle.Set("m_uiItem", toggle.GetComponent<tk2dUIItem>());
         }
 
         private static tk2dTextMesh Text(Transform parent, string name, string text)

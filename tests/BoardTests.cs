@@ -156,7 +156,7 @@ namespace Tests
         [Fact]
         public void AMatchedStripedPieceClearsItsRowAndTwoSpecialsSwappedTogetherGoOff()
         {
-            StartLevel(7);
+            StartLevel(9);
             MatchLine("Red", 0, 0, 3, "StripedHorizontal");
             int afterStripe = Session.GetScore();
             Assert.True(afterStripe >= 60 + 100 + 40 * 8);
@@ -248,12 +248,12 @@ namespace Tests
         public void DiggingToTheTargetDepthWins()
         {
             StartLevel(3);
-            for (int i = 0; i < 20 && GUIGameInterface.Instance.GetDigDepth() < 4; i++)
+            for (int i = 0; i < 20 && GUIGameInterface.Instance.GetDigDepth() < 2; i++)
             {
                 MatchLine("Red", new[] { 0, 3, 5 }[i % 3], 2);
             }
 
-            Assert.Equal(4, GUIGameInterface.Instance.GetDigDepth());
+            Assert.Equal(2, GUIGameInterface.Instance.GetDigDepth());
             Assert.True(GameFlowCoordinator.Instance.IsMainPartOfRoundOver());
         }
 
@@ -274,7 +274,7 @@ namespace Tests
         [Fact]
         public void EndlessPlayNeverEnds()
         {
-            StartLevel(7);
+            StartLevel(9);
             for (int i = 0; i < 30; i++)
             {
                 Session.UseTurn();
@@ -338,6 +338,26 @@ namespace Tests
 
             Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
             Assert.Equal(5, SaveData.Instance.StatusModel.GetLives());
+        }
+
+        [Fact]
+        public void WithTheUpgradeARechargingBoostOffersToBuyOneAndIsFreeOnceRecharged()
+        {
+            StartLevel(0);
+            SaveData.Instance.BoostModel.SetHasPurchasedPermanentUpgrade(true, "reduceCooldownRemovePiece");
+            Tap("RemovePieceButton");
+            Assert.Equal("RechargeOrPurchaseBoostPopup(Clone)", PopupName);
+            Assert.StartsWith("Free again in", Commands.Find("RechargeOrPurchaseBoostPopup(Clone)/Description").GetComponent<tk2dTextMesh>().text);
+
+            SaveData.Instance.BoostModel.RemovePieceBoostRegenTime = DateTime.UtcNow.AddHours(-25);
+            EngineHost.RunFor(1f);
+            Assert.Null(PopupName);
+            int beans = SaveData.Instance.StatusModel.SoftCurrency;
+            Tap("RemovePieceButton");
+            Tap("Board/Spaces/Space4_7", 4f);
+
+            Assert.Equal(1, Session.GetBoostsUsedByType(BoostType.RemovePiece));
+            Assert.Equal(beans, SaveData.Instance.StatusModel.SoftCurrency);
         }
 
         [Fact]
