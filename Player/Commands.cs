@@ -63,11 +63,16 @@ namespace Player
                         Touch.Key(Arg(words, 1));
                         Frames(FramesAfterInput);
                         break;
+                    case "pause":
+                    case "resume":
+                        EngineHost.Broadcast("OnApplicationPause", words[0] == "pause");
+                        Frames(FramesAfterInput);
+                        break;
                     case "quit":
                         Application.Quit();
                         break;
                     default:
-                        m_out.WriteLine("error: unknown command '" + words[0] + "' (wait, screen, gui, press, tap, drag, type, key, quit)");
+                        m_out.WriteLine("error: unknown command '" + words[0] + "' (wait, screen, gui, press, tap, drag, type, key, pause, resume, quit)");
                         break;
                 }
             }
@@ -99,15 +104,28 @@ namespace Player
             }
         }
 
-        /// <summary>Finds an active object by its path from the root, or by the end of its path.</summary>
+        /// <summary>
+        /// Finds an active object by its path from the root, or by the end of its path; PATH#N takes the N-th
+        /// (from 1) of the objects that match, in the order `screen` lists them.
+        /// </summary>
         public static GameObject Find(string path)
         {
-            GameObject found = GameObject.Find(path);
+            string[] parts = path.Split('#');
+            GameObject found = parts.Length == 2 && int.TryParse(parts[1], out int n)
+                ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Matches(parts[0])).Skip(n - 1).FirstOrDefault()
+                : GameObject.Find(path);
             if (found == null)
             {
                 throw new ArgumentException("nothing active at '" + path + "'");
             }
             return found;
+        }
+
+        /// <summary>The active objects under a root whose path is the given path or ends with it, in hierarchy order.</summary>
+        private static Func<Transform, System.Collections.Generic.IEnumerable<GameObject>> Matches(string path)
+        {
+            return root => root.GetComponentsInChildren<Transform>().Select(t => t.gameObject)
+                .Where(go => go.HierarchyPath() == path || go.HierarchyPath().EndsWith("/" + path));
         }
 
         /// <summary>Prints what the display shows: each active text and button, by path.</summary>

@@ -17,13 +17,17 @@ namespace Player
         {
             // The main map template's lock condition names its gate's look by this path.
             Resources.Register("Map/FriendGate", FriendGatePrefab());
-            AllAreaData areas = Resources.Load<AllAreaData>("Areas/AllAreaData");
-            for (int i = 0; i < areas.GetNumAreas(); i++)
+            // The main level set's areas, and the event level set's.
+            foreach (string areaData in new[] { "Areas/AllAreaData", MapLifeBuilder.EventAreaData })
             {
-                AreaDefinition area = areas.GetArea(i);
-                string sceneName = SceneKit.Get<string>(area, "m_nameOfMapScene");
-                int numLevels = area.GetNumLevels();
-                EngineHost.RegisterScene(sceneName, () => BuildArea(sceneName, numLevels));
+                AllAreaData areas = Resources.Load<AllAreaData>(areaData);
+                for (int i = 0; i < areas.GetNumAreas(); i++)
+                {
+                    AreaDefinition area = areas.GetArea(i);
+                    string sceneName = SceneKit.Get<string>(area, "m_nameOfMapScene");
+                    int numLevels = area.GetNumLevels();
+                    EngineHost.RegisterScene(sceneName, () => BuildArea(sceneName, numLevels));
+                }
             }
         }
 
@@ -88,6 +92,7 @@ namespace Player
             root.GetComponent<MapUIReferenceBreaker>().Set("m_levelNodePrefab", LevelNodePrefab())
                 .Set("m_playerMapAvatarPrefab", AvatarPrefab()).Set("m_changeWorldPrefab", WorldGatePrefab());
 
+            MapLifeBuilder.BuildMap(root.transform, mapUI.transform, sceneName);
             SceneKit.FillBlanks(root);
             OnMapLayer(mapUI.transform);
             OnMapLayer(uiCamera.transform);
@@ -156,7 +161,7 @@ namespace Player
                 GameObject gate = SceneKit.Add(go.transform, "Gate");
                 tk2dUIItem button = Popups.Button(gate.transform, "GateButton", "Go");
                 go.GetComponent<WorldGate>().Set("m_gateHierarchy", gate).Set("m_uiItem", button);
-                Tracking(go, button.gameObject.AddComponent<Collider>());
+                Tracking(go, button.GetComponent<Collider>());
                 OnMapLayer(go.transform);
             }, typeof(TrackWorldToUISpace), typeof(WorldGate));
         }
@@ -225,6 +230,16 @@ namespace Player
             GameObject backHierarchy = SceneKit.Add(backToMain.transform, "BackHierarchy");
             backToMain.GetComponent<BackToMainWorldButton>().Set("m_backToMainLevelSetHierarchy", backHierarchy)
                 .Set("m_mainButton", Popups.Button(backHierarchy.transform, "BackButton", "Back"));
+
+            GameObject offer = SceneKit.Add(mapScreen, "Offer", typeof(MapOfferButton));
+            GameObject offerHierarchy = SceneKit.Add(offer.transform, "OfferHierarchy");
+            offer.GetComponent<MapOfferButton>().Set("m_hierarchy", offerHierarchy).Set("m_uiItem", Popups.Button(offerHierarchy.transform, "OfferButton", "Offer"))
+                .Set("m_offerCountdown", SceneKit.Add<tk2dTextMesh>(offerHierarchy.transform, "Countdown")).Set("m_offerPopupPrefab", Popups.ShopOffer());
+
+            InboxBuilder.BuildHud(mapScreen, managers);
+            RewardsBuilder.BuildHud(mapScreen, managers);
+            ExtrasBuilder.BuildHud(mapScreen, managers);
+            FacebookBuilder.BuildHud(mapScreen, managers);
 
             managers.parent.GetComponent<GameFlowCoordinator>().Set("m_preGamePopupPrefab", PreGamePopup())
                 .Set("m_livesPopupPrefab", livesPopup).Set("m_settingsPopupPrefab", SettingsPopup());
@@ -311,6 +326,7 @@ namespace Player
                 VersionNumbersLabel version = SceneKit.Add<VersionNumbersLabel>(t, "Version");
                 version.Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(version.transform, "Text"));
                 go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(t, "CloseButton", "Close") });
+                ExtrasBuilder.AddToSettingsPopup(t);
             }, typeof(UIPopUp));
         }
 
