@@ -138,7 +138,8 @@ namespace Player
                     .Set("m_levelIsNextGameObject", SceneKit.Add(t, "IsNext"))
                     .Set("m_levelIsNextEligibilityLockGameObject", SceneKit.Add(t, "IsNextEligibilityLocked"))
                     .Set("m_friendDisplayTransform", SceneKit.Add(t, "Friends").transform)
-                    .Set("m_eligibilityNode", SceneKit.Add(t, "Eligibility").transform);
+                    .Set("m_eligibilityNode", SceneKit.Add(t, "Eligibility").transform)
+                    .Set("m_friendDisplayPrefab", FacebookBuilder.FriendMapDisplay());
                 Tracking(go, go.GetComponent<Collider>());
                 OnMapLayer(t);
             }, typeof(tk2dUIItem), typeof(Collider), typeof(TrackWorldToUISpace), typeof(LevelNode));
@@ -275,6 +276,7 @@ namespace Player
                     .Set("m_cannotGetLivesPopup", cannotGetLives)
                     .Set("m_dismissButtons", new[] { Popups.Button(go.transform, "CloseButton", "Close") });
                 SceneKit.Add<tk2dTextMesh>(go.transform, "Title").text = "Out of Lives";
+                FacebookBuilder.AddToLivesPopup(go.transform);
             });
         }
 
@@ -304,6 +306,7 @@ namespace Player
                     .Set("m_playButton", Popups.Button(go.transform, "PlayButton", "Play"))
                     .Set("m_closeButton", Popups.Button(go.transform, "CloseButton", "Close"))
                     .Set("m_boostSelectionController", boosts.GetComponent<BoostImpController>());
+                FacebookBuilder.AddToPreGamePopup(go.transform);
             });
         }
 
@@ -326,6 +329,7 @@ namespace Player
                 VersionNumbersLabel version = SceneKit.Add<VersionNumbersLabel>(t, "Version");
                 version.Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(version.transform, "Text"));
                 go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(t, "CloseButton", "Close") });
+                FacebookBuilder.AddToSettingsPopup(t);
                 ExtrasBuilder.AddToSettingsPopup(t);
             }, typeof(UIPopUp));
         }

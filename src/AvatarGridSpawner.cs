@@ -77,6 +77,11 @@ public class AvatarGridSpawner : MonoBehaviour, DownloadedTextureCache.TextureIm
 		{
 			m_facebookProfilePicture = texture;
 		}
+		else
+		{
+			// No picture to be had (no session, no network): its place in the grid stays blank, so the grid still builds.
+			m_facebookProfilePicture = new Texture2D(m_textureSize, m_textureSize);
+		}
 	}
 	
 	public void UnregisterTexture()

@@ -391,6 +391,10 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		{
 			yield return StartCoroutine(MapSequenceController.Instance.DoLevelCompleteSequence());
 		}
+		if (levelCompleteSequence)
+		{
+			yield return StartCoroutine(FriendOvertakeHandler.Instance.OnNewLevelComplete(level));
+		}
 	}
 
 	/// <summary>
