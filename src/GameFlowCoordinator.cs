@@ -394,9 +394,13 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 			yield return StartCoroutine(MapSequenceController.Instance.DoLevelCompleteSequence());
 		}
 		// Back on the map: a team play feature that the progress opened is introduced, then the banners of
-		// achievements completed as the round ended show.
+		// achievements completed as the round ended show, then friends a first completion overtook.
 		yield return StartCoroutine(TeamplayUnlockHandler.Instance.TryShowTeamPlayTutorial(level));
 		yield return StartCoroutine(AchievementsAPI.Instance.ShowPendingAchievementBannersCoroutine());
+		if (levelCompleteSequence)
+		{
+			yield return StartCoroutine(FriendOvertakeHandler.Instance.OnNewLevelComplete(level));
+		}
 	}
 
 	/// <summary>

@@ -379,6 +379,7 @@ namespace UnityEngine
             LoadedScenes.Clear();
             Resources.Forget();
             Coroutines.Clear();
+            GUI.Reset();
             Time.Reset();
             QuitRequested = false;
             FrameEnded = null;

@@ -16,6 +16,13 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static GUISkin skin { get; } = new GUISkin();
 
+        internal static void Reset()
+        {
+            s_lines.Clear();
+            s_pressed.Clear();
+            LastFrame = new List<string>();
+        }
+
         internal static void BeginFrame()
         {
             LastFrame = new List<string>(s_lines);
