@@ -54,6 +54,10 @@ namespace Player
             facebook.GetComponent<FacebookLoginButton>().Set("m_dismissMethod", FacebookLoginButton.DismissMethod.DontDismiss)
                 .Set("m_loginButton", Popups.Button(loggedOut.transform, "ConnectButton", "Connect to Facebook"))
                 .Set("m_logoutButton", Popups.Button(loggedIn.transform, "LogOutButton", "Log Out"));
+            SceneKit.Add<InviteFriendsButton>(loggedOut.transform, "InviteFriends")
+                .Set("m_sendInviteButton", Popups.Button(loggedOut.transform, "InviteFriendsButton", "Invite Friends"));
+            SceneKit.Add<FacebookInviteFriendsButton>(loggedIn.transform, "InviteFriends")
+                .Set("m_inviteButton", Popups.Button(loggedIn.transform, "InviteFriendsButton", "Invite Friends"));
             facebook.GetComponent<LogInStateHierarchySelector>().Set("m_showIfLoggedOut", loggedOut).Set("m_showIfLoggingIn", loggingIn)
                 .Set("m_showIfLoggedIn", loggedIn);
         }

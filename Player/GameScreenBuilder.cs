@@ -264,6 +264,7 @@ namespace Player
                     .Set("m_skipCostDisplays", new[] { CostLabel(skip.transform, "SkipCost") })
                     .Set("m_skipHierarchies", new[] { skip }).Set("m_noSkipHierarchies", new[] { noSkip })
                     .Set("m_inviteFriendsButton", Popups.Button(t, "InviteFriendsButton", "Ask friends for moves"));
+                SceneKit.Add<ShowStatusBar>(t, "ShowGems").Set("m_showParts", StatusBarDisplayer.ShowType.Gems);
             });
         }
 

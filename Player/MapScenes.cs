@@ -210,8 +210,12 @@ namespace Player
             lives.GetComponent<LifeDisplayControl>().Set("m_lifeButton", SceneKit.Add<tk2dUIItem>(lives.transform, "LivesButton"))
                 .Set("m_livesValueText", SceneKit.Add<tk2dTextMesh>(lives.transform, "Value"))
                 .Set("m_getLivesPopup", livesPopup).Set("m_cannotGetLivesPopup", cannotGetLives);
+            GameObject livesGifts = SceneKit.Add(lives.transform, "LivesGiftsToaster");
+            lives.AddComponent<LifeGiftReceivedToaster>().Set("m_toaster", livesGifts).Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(livesGifts.transform, "Count"));
 
             GameObject softCurrency = CurrencyCounter(mapScreen, "SoftCurrency", typeof(SmartCounterFetchCurrentSilver));
+            softCurrency.AddComponent<SoftCurrencyDisplayController>().Set("m_uiItem", Popups.Button(softCurrency.transform, "BeansButton", "Beans"))
+                .Set("m_popupPrefab", Notice("SoftCurrencyPopup", "Beans are won in rounds and spent in the shop."));
             GameObject hardCurrency = CurrencyCounter(mapScreen, "HardCurrency", typeof(SmartCounterFetchCurrentGold), typeof(HardCurrencyDisplayController));
             hardCurrency.GetComponent<HardCurrencyDisplayController>().Set("m_getHardCurrencyButton", Popups.Button(hardCurrency.transform, "GetMoreButton", "+"));
 
@@ -221,6 +225,13 @@ namespace Player
             GameObject shop = SceneKit.Add(mapScreen, "Shop", typeof(ShowShopButton));
             GameObject shopHierarchy = SceneKit.Add(shop.transform, "ShopHierarchy");
             shop.GetComponent<ShowShopButton>().Set("m_hierarchy", shopHierarchy).Set("m_uiItem", Popups.Button(shopHierarchy.transform, "ShopButton", "Shop"));
+            GameObject newItems = SceneKit.Add(shopHierarchy.transform, "NewItemsToaster");
+            shop.AddComponent<ShopToaster>().Set("m_toasterHierarchy", newItems).Set("m_numberText", SceneKit.Add<tk2dTextMesh>(newItems.transform, "Count"));
+
+            ReturnToMainMenu mainMenu = SceneKit.Add<ReturnToMainMenu>(mapScreen, "MainMenu");
+            mainMenu.Set("m_uiItem", Popups.Button(mainMenu.transform, "MainMenuButton", "Main Menu"));
+            GameObject debug = SceneKit.Add(mapScreen, "DebugButton", typeof(ShowDebugPanelPopupButton));
+            debug.GetComponent<ShowDebugPanelPopupButton>().Set("m_uiItem", Popups.Button(debug.transform, "Button", "Debug"));
 
             GameObject hubMap = SceneKit.Add(mapScreen, "HubMap", typeof(BackToHubMapButtonController));
             GameObject hubMapHierarchy = SceneKit.Add(hubMap.transform, "HubMapHierarchy");

@@ -162,7 +162,19 @@ namespace Player
                     .Set("m_playGameTextMesh", SceneKit.Add<tk2dTextMesh>(play.transform, "Label"))
                     .Set("m_playGameSprite", play.GetComponent<tk2dSlicedSprite>())
                     .Set("m_boostSelectionController", boosts.GetComponent<BoostImpController>());
+
+                GameObject tiers = SceneKit.Add(t, "GatherTargets", typeof(ScrollLayout));
+                SceneKit.Add<GatherTargetSpawner>(t, "GatherTargetSpawner").Set("m_gatherTargetObjectPrefab", GatherTargetPrefab())
+                    .Set("m_scrollViewTransform", tiers.transform).Set("m_scrollableArea", SceneKit.Add<tk2dUIScrollableArea>(t, "GatherTargetsScrollArea").Set("m_contentContainer", tiers));
             });
+        }
+
+        /// <summary>One of today's gather targets: the count to gather and its reward.</summary>
+        private static GameObject GatherTargetPrefab()
+        {
+            return SceneKit.Prefab("GatherTarget", go => go.GetComponent<GatherTargetDisplayController>()
+                .Set("m_rewardTargetTextMesh", SceneKit.Add<tk2dTextMesh>(go.transform, "Target"))
+                .Set("m_rewardDetailsTextMesh", SceneKit.Add<tk2dTextMesh>(go.transform, "Reward")), typeof(GatherTargetDisplayController));
         }
 
         /// <summary>Moves found for tomorrow's challenge: tomorrow's count and the moves just found; it closes itself, or on OK.</summary>
