@@ -27,7 +27,7 @@ namespace Player
                 .Set("m_pushNotificationNamedText", "overtake_push");
             Get<LifeRequestManager>(managers).Set("m_requestDialogTitleNamedText", "lives_request_title")
                 .Set("m_requestDialogMessageNamedText", "lives_request_message")
-                .Set("m_acknowledgeLivesSentPopup", Notice("LivesSentPopup", "Lives sent! Your friends will thank you."));
+                .Set("m_acknowledgeLivesSentPopup", Popups.Notice("LivesSentPopup", "Lives sent! Your friends will thank you."));
             Get<LifeGiftingManager>(managers).Set("m_pushMessage", "lives_gift_push").Set("m_appRequestTitle", "lives_gift_title")
                 .Set("m_appRequestMessage", "lives_gift_message");
         }
@@ -109,15 +109,6 @@ namespace Player
             return managers.GetComponentInChildren<T>(true);
         }
 
-        /// <summary>A popup that tells one thing, with an OK button that closes it.</summary>
-        private static GameObject Notice(string name, string text)
-        {
-            return SceneKit.Prefab(name, go =>
-            {
-                ShopBuilder.Text(go.transform, "Text", text);
-                go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(go.transform, "OkButton", "OK") });
-            }, typeof(UIPopUp));
-        }
 
         /// <summary>Why to connect, with the reward for a first connection; connect logs in and closes it when done.</summary>
         private static GameObject ConnectPopup()

@@ -203,7 +203,7 @@ namespace Player
         /// <summary>The map screen of the Bootstrap scene: what shows over the map.</summary>
         public static void BuildHud(Transform mapScreen, Transform managers)
         {
-            GameObject cannotGetLives = Notice("CannotGetLivesPopup", "Your lives are full!");
+            GameObject cannotGetLives = Popups.Notice("CannotGetLivesPopup", "Your lives are full!");
             GameObject livesPopup = LivesPopup(cannotGetLives);
 
             GameObject lives = SceneKit.Add(mapScreen, "Lives", typeof(LifeDisplayControl));
@@ -215,7 +215,7 @@ namespace Player
 
             GameObject softCurrency = CurrencyCounter(mapScreen, "SoftCurrency", typeof(SmartCounterFetchCurrentSilver));
             softCurrency.AddComponent<SoftCurrencyDisplayController>().Set("m_uiItem", Popups.Button(softCurrency.transform, "BeansButton", "Beans"))
-                .Set("m_popupPrefab", Notice("SoftCurrencyPopup", "Beans are won in rounds and spent in the shop."));
+                .Set("m_popupPrefab", Popups.Notice("SoftCurrencyPopup", "Beans are won in rounds and spent in the shop."));
             GameObject hardCurrency = CurrencyCounter(mapScreen, "HardCurrency", typeof(SmartCounterFetchCurrentGold), typeof(HardCurrencyDisplayController));
             hardCurrency.GetComponent<HardCurrencyDisplayController>().Set("m_getHardCurrencyButton", Popups.Button(hardCurrency.transform, "GetMoreButton", "+"));
 
@@ -266,15 +266,6 @@ namespace Player
             return counter;
         }
 
-        /// <summary>A popup that tells one thing, with an OK button that closes it.</summary>
-        private static GameObject Notice(string name, string text)
-        {
-            return SceneKit.Prefab(name, go =>
-            {
-                SceneKit.Add<tk2dTextMesh>(go.transform, "Text").text = text;
-                go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(go.transform, "OkButton", "OK") });
-            }, typeof(UIPopUp));
-        }
 
         private static GameObject LivesPopup(GameObject cannotGetLives)
         {

@@ -44,6 +44,16 @@ namespace Player
             });
         }
 
+        /// <summary>A popup that tells one thing, with an OK button that closes it.</summary>
+        public static GameObject Notice(string name, string text)
+        {
+            return SceneKit.Prefab(name, go =>
+            {
+                SceneKit.Add<tk2dTextMesh>(go.transform, "Text").text = text;
+                go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Button(go.transform, "OkButton", "OK") });
+            }, typeof(UIPopUp));
+        }
+
         /// <summary>The generic message: a title and body with one OK button, or confirm and cancel.</summary>
         public static GameObject Message()
         {

@@ -15,7 +15,7 @@ namespace Player
             GameObject dailyChallenge = DailyChallengePopup();
             Get<FindTeamMoveHandler>(managers).Set("m_teamMoveFoundPopup", FoundMovePopup());
             Get<TeamplayUnlockHandler>(managers).Set("m_dailyChallengeTutorialPopup", DailyChallengeTutorialPopup())
-                .Set("m_dcMoveTutorialPopup", Notice("DailyChallengeMovesTutorialPopup", "Each daily challenge you play may find extra moves for tomorrow's challenge."));
+                .Set("m_dcMoveTutorialPopup", Popups.Notice("DailyChallengeMovesTutorialPopup", "Each daily challenge you play may find extra moves for tomorrow's challenge."));
             Get<ShowDailyChallengeScreenController>(managers).Set("m_preTeamGamePopup", dailyChallenge)
                 .Set("m_dailyChallengeUnavailableTitle", "daily_challenge_unavailable_title")
                 .Set("m_dailyChallengeUnavailableBody", "daily_challenge_unavailable_body")
@@ -29,7 +29,7 @@ namespace Player
         {
             ShowAchievementsButton achievements = SceneKit.Add<ShowAchievementsButton>(mapScreen, "Achievements");
             GameObject toaster = SceneKit.Add(achievements.transform, "Toaster");
-            achievements.Set("m_uiItem", ColliderButton(achievements.transform, "AchievementsButton", "Achievements"))
+            achievements.Set("m_uiItem", Popups.Button(achievements.transform, "AchievementsButton", "Achievements"))
                 .Set("m_achievementsPopupPrefab", AchievementsPopup()).Set("m_toaster", toaster)
                 .Set("m_toasterNumber", SceneKit.Add<tk2dTextMesh>(toaster.transform, "Number"));
 
@@ -45,23 +45,7 @@ namespace Player
             return parent.GetComponentInChildren<T>(true);
         }
 
-        /// <summary>A button that takes presses only while its collider is on.</summary>
-        private static tk2dUIItem ColliderButton(Transform parent, string name, string label)
-        {
-            tk2dUIItem button = Popups.Button(parent, name, label);
-            button.gameObject.AddComponent<Collider>();
-            return button;
-        }
 
-        /// <summary>A popup that tells one thing, with an OK button that closes it.</summary>
-        private static GameObject Notice(string name, string text)
-        {
-            return SceneKit.Prefab(name, go =>
-            {
-                SceneKit.Add<tk2dTextMesh>(go.transform, "Text").text = text;
-                go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(go.transform, "OkButton", "OK") });
-            }, typeof(UIPopUp));
-        }
 
         /// <summary>Every achievement with its progress and reward, the platform's own achievements screen, and close.</summary>
         private static GameObject AchievementsPopup()

@@ -15,7 +15,6 @@ namespace Tests
     public class BoardTests : GameTest
     {
         private static readonly string[] s_colours = { "Red", "Orange", "Yellow", "Green", "Blue" };
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
         private static GameBoard Board
         {
@@ -97,11 +96,6 @@ namespace Tests
             Swipe(x0 + 2, y + 1, 0, -1);
         }
 
-        private void Tap(string path, float wait = 2f)
-        {
-            m_commands.Run("tap " + path);
-            EngineHost.RunFor(wait);
-        }
 
         [Fact]
         public void ALineClearsScoresUsesAMoveAndTheBoardRefills()
@@ -212,7 +206,7 @@ namespace Tests
             MatchLine("Green", 4, 6);
             Assert.Equal("OutOfMovesPopup(Clone)", PopupName);
 
-            Tap("OutOfMovesPopup(Clone)/GiveUpButton");
+            Tap("OutOfMovesPopup(Clone)/GiveUpButton", 2f);
             Assert.Equal("LosePopup(Clone)", PopupName);
             Assert.Equal(4, SaveData.Instance.StatusModel.GetLives());
             Assert.Equal(1, SaveData.Instance.ProgressModel.GetTimesFailedLevel(new LevelReference(null, level)));
@@ -333,7 +327,7 @@ namespace Tests
         public void QuittingFromTheInGameSettingsBeforeAMoveReturnsToTheMap()
         {
             StartLevel(0);
-            Tap("SettingsButton");
+            Tap("SettingsButton", 2f);
             Tap("InGameSettingsPopup(Clone)/GiveUpButton", 3f);
 
             Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
@@ -345,7 +339,7 @@ namespace Tests
         {
             StartLevel(0);
             SaveData.Instance.BoostModel.SetHasPurchasedPermanentUpgrade(true, "reduceCooldownRemovePiece");
-            Tap("RemovePieceButton");
+            Tap("RemovePieceButton", 2f);
             Assert.Equal("RechargeOrPurchaseBoostPopup(Clone)", PopupName);
             Assert.StartsWith("Free again in", Commands.Find("RechargeOrPurchaseBoostPopup(Clone)/Description").GetComponent<tk2dTextMesh>().text);
 
@@ -353,7 +347,7 @@ namespace Tests
             EngineHost.RunFor(1f);
             Assert.Null(PopupName);
             int beans = SaveData.Instance.StatusModel.SoftCurrency;
-            Tap("RemovePieceButton");
+            Tap("RemovePieceButton", 2f);
             Tap("Board/Spaces/Space4_7", 4f);
 
             Assert.Equal(1, Session.GetBoostsUsedByType(BoostType.RemovePiece));
@@ -365,12 +359,12 @@ namespace Tests
         {
             StartLevel(0);
             CurrencyManager.Instance.AwardCurrency(PurchaseCurrency.SoftCurrency, 1000);
-            Tap("RemovePieceButton");
+            Tap("RemovePieceButton", 2f);
             Tap("Board/Spaces/Space4_7", 4f);
             Assert.Equal(1, Session.GetBoostsUsedByType(BoostType.RemovePiece));
 
-            Tap("SwapPiecesButton");
-            Tap("Board/Spaces/Space0_0");
+            Tap("SwapPiecesButton", 2f);
+            Tap("Board/Spaces/Space0_0", 2f);
             Tap("Board/Spaces/Space7_7", 4f);
             Assert.Equal(1, Session.GetBoostsUsedByType(BoostType.SwapPieces));
             Assert.Equal(20, GUIGameInterface.Instance.GetMovesRemaining());

@@ -11,7 +11,6 @@ namespace Tests
 {
     public class ExtrasTests : GameTest
     {
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
         private void Run(params string[] lines)
         {

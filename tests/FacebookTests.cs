@@ -13,13 +13,7 @@ namespace Tests
     {
         private const string Settings = "SettingsPopup(Clone)/Facebook/";
 
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
-        private void Tap(string path, float waitSeconds = 1f)
-        {
-            m_commands.Run("tap " + path);
-            EngineHost.RunFor(waitSeconds);
-        }
 
         private void OpenMap()
         {
@@ -29,11 +23,6 @@ namespace Tests
             RunUntil(() => GameObject.Find("MapScreen/Facebook/ConnectHierarchy/ConnectButton") != null, 10f);
         }
 
-        private static string ActivePopupName()
-        {
-            UIPopUp popup = UIPopupManager.Instance.ActivePopup;
-            return popup == null ? null : popup.name;
-        }
 
         /// <summary>The log-in that follows a Facebook log-in, as a player who connected before (the sync then names them).</summary>
         private static void LogInAsAConnectedPlayer()

@@ -20,6 +20,23 @@ namespace Tests
             PlayerPrefs.Reload();
         }
 
+        /// <summary>The player's commands, as the Player takes them; their output is not kept.</summary>
+        protected readonly Player.Commands m_commands = new Player.Commands(TextWriter.Null);
+
+        /// <summary>Taps the button at the path, then lets the game run.</summary>
+        protected void Tap(string path, float waitSeconds = 1f)
+        {
+            m_commands.Run("tap " + path);
+            EngineHost.RunFor(waitSeconds);
+        }
+
+        /// <summary>The name of the popup showing, or null.</summary>
+        protected static string ActivePopupName()
+        {
+            ZalviZo.UIPopUp popup = ZalviZo.UIPopupManager.Instance.ActivePopup;
+            return popup == null ? null : popup.name;
+        }
+
         /// <summary>Starts the app as the device does and runs it until the start screen offers its button.</summary>
         protected static void StartGame()
         {

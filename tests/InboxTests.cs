@@ -12,13 +12,7 @@ namespace Tests
     {
         private const string Inbox = "InboxPopup(Clone)/Messages/";
 
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
-        private void Tap(string path, float waitSeconds = 1f)
-        {
-            m_commands.Run("tap " + path);
-            EngineHost.RunFor(waitSeconds);
-        }
 
         private void OpenMap()
         {
@@ -33,11 +27,6 @@ namespace Tests
             Tap("MapScreen/Inbox/InboxButton");
         }
 
-        private static string ActivePopupName()
-        {
-            UIPopUp popup = UIPopupManager.Instance.ActivePopup;
-            return popup == null ? null : popup.name;
-        }
 
         /// <summary>Logs the player in to Parse, as the log-in after a Facebook log-in does, with teams unlocked.</summary>
         private static void LogIn(bool inTeamplayBeta)

@@ -11,13 +11,7 @@ namespace Tests
 {
     public class MapLifeTests : GameTest
     {
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
-        private static string ActivePopupName()
-        {
-            UIPopUp popup = UIPopupManager.Instance.ActivePopup;
-            return popup == null ? null : popup.name;
-        }
 
         private void OpenMap(bool started = false)
         {

@@ -8,7 +8,6 @@ namespace Tests
 {
     public class MapTests : GameTest
     {
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
         private static void Boot()
         {
@@ -16,17 +15,7 @@ namespace Tests
             EngineHost.RunFor(5f);
         }
 
-        private void Tap(string path, float waitSeconds = 1f)
-        {
-            m_commands.Run("tap " + path);
-            EngineHost.RunFor(waitSeconds);
-        }
 
-        private static string ActivePopupName()
-        {
-            UIPopUp popup = UIPopupManager.Instance.ActivePopup;
-            return popup == null ? null : popup.name;
-        }
 
         /// <summary>A player who has completed the levels before the given one starts the game again.</summary>
         private static void StartAtProgress(int currentLevel)

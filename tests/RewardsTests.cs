@@ -12,7 +12,6 @@ namespace Tests
     /// <summary>The daily reward, the daily challenge and the achievements.</summary>
     public class RewardsTests : GameTest
     {
-        private readonly Commands m_commands = new Commands(TextWriter.Null);
 
         private static LevelSessionData Session
         {
