@@ -114,7 +114,9 @@ namespace Player
         private static string HudLine(GUIGameInterface hud)
         {
             GameRules.RuleData rule = ZalviZo.Singleton<SelectedLevel>.Instance.Get().GetBoard().m_ruleData;
-            string line = rule.m_ruleSelection + ", moves left " + hud.GetMovesRemaining() + ", score " + hud.GetCurrentScore()
+            string moves = rule.m_ruleSelection == GameRules.RuleSelection.Endless
+                ? "moves played " + ZalviZo.Singleton<SessionData>.Instance.GetCurrentLevelSessionData().GetMoveCount() : "moves left " + hud.GetMovesRemaining();
+            string line = rule.m_ruleSelection + ", " + moves + ", score " + hud.GetCurrentScore()
                 + " (stars at " + hud.GetOneStarScore() + "/" + hud.GetTwoStarScore() + "/" + hud.GetThreeStarScore() + ")";
             switch (rule.m_ruleSelection)
             {

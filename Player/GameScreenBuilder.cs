@@ -26,7 +26,7 @@ namespace Player
 
             GameObject noValidMoves = Popups.Make(typeof(NoValidMovesPopup), go => go.GetComponent<NoValidMovesPopup>()
                 .Set("m_titleText", Text(go.transform, "Title", "")).Set("m_okButton", Popups.Button(go.transform, "OkButton", "OK")));
-            BuildBoard(board, rules, managers, noValidMoves, effect);
+            BuildBoard(board, rules, noValidMoves);
             BuildHud(gameScreen, hud, board, rules, movesCounter, score, effect);
             BuildBoosts(gameScreen, hud, board);
 
@@ -46,7 +46,7 @@ namespace Player
         }
 
         /// <summary>The board and its parts: spaces and pieces from their prefabs, the rules, the combo reactions, the last hurrah.</summary>
-        private static void BuildBoard(Transform board, Transform rules, Transform managers, GameObject noValidMoves, GameObject effect)
+        private static void BuildBoard(Transform board, Transform rules, GameObject noValidMoves)
         {
             GameBoard gameBoard = board.GetComponent<GameBoard>();
             Transform spaces = SceneKit.Add(board, "Spaces").transform;
