@@ -292,17 +292,7 @@ namespace Player
                     .Set("m_stars", Enumerable.Range(1, 3).Select(i => SceneKit.Add(score.transform, "Star" + i)).ToArray())
                     .Set("m_starScoreTexts", Enumerable.Range(1, 3).Select(i => SceneKit.Add<tk2dTextMesh>(score.transform, "StarScore" + i)).ToArray());
 
-                GameObject boosts = SceneKit.Add(go.transform, "Boosts", typeof(BoostImpController));
-                BoostType[] colours = { BoostType.Red, BoostType.Blue, BoostType.Green, BoostType.Orange, BoostType.Purple, BoostType.Yellow, BoostType.White };
-                boosts.GetComponent<BoostImpController>().SetItems("m_imps", colours.Select(colour =>
-                {
-                    GameObject imp = SceneKit.Add(boosts.transform, colour + "Imp");
-                    return new object[]
-                    {
-                        "m_boostType", colour, "m_root", imp, "m_button", Popups.Button(imp.transform, "Button", colour + " Boost"),
-                        "m_selectedHierarchy", SceneKit.Add(imp.transform, "Selected")
-                    };
-                }).ToArray());
+                GameObject boosts = Popups.BoostImps(go.transform);
 
                 go.GetComponent<PreGamePopup>().Set("m_scoreDisplay", score.GetComponent<ScoreDisplay>())
                     .Set("m_playButton", Popups.Button(go.transform, "PlayButton", "Play"))

@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using UnityEngine;
 using ZalviZo;
@@ -42,6 +43,23 @@ namespace Player
                     .Set("m_delayBeforeCreditBaseReward", 0.5f).Set("m_delayBeforeCreditFriendBonus", 0.5f);
                 go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Button(t, "CollectButton", "Collect") });
             });
+        }
+
+        /// <summary>The pre-game boost choice: one imp a colour, each with its button and selected mark.</summary>
+        public static GameObject BoostImps(Transform parent)
+        {
+            GameObject boosts = SceneKit.Add(parent, "Boosts", typeof(BoostImpController));
+            BoostType[] colours = { BoostType.Red, BoostType.Blue, BoostType.Green, BoostType.Orange, BoostType.Purple, BoostType.Yellow, BoostType.White };
+            boosts.GetComponent<BoostImpController>().SetItems("m_imps", colours.Select(colour =>
+            {
+                GameObject imp = SceneKit.Add(boosts.transform, colour + "Imp");
+                return new object[]
+                {
+                    "m_boostType", colour, "m_root", imp, "m_button", Button(imp.transform, "Button", colour + " Boost"),
+                    "m_selectedHierarchy", SceneKit.Add(imp.transform, "Selected")
+                };
+            }).ToArray());
+            return boosts;
         }
 
         /// <summary>A popup that tells one thing, with an OK button that closes it.</summary>

@@ -127,17 +127,7 @@ namespace Player
                     .Set("m_spriteBackground", claim.GetComponent<tk2dSlicedSprite>()).Set("m_collider", claim.GetComponent<Collider>())
                     .Set("m_uiItem", claim.GetComponent<tk2dUIItem>());
 
-                GameObject boosts = SceneKit.Add(t, "Boosts", typeof(BoostImpController));
-                BoostType[] colours = { BoostType.Red, BoostType.Blue, BoostType.Green, BoostType.Orange, BoostType.Purple, BoostType.Yellow, BoostType.White };
-                boosts.GetComponent<BoostImpController>().SetItems("m_imps", colours.Select(colour =>
-                {
-                    GameObject imp = SceneKit.Add(boosts.transform, colour + "Imp");
-                    return new object[]
-                    {
-                        "m_boostType", colour, "m_root", imp, "m_button", Popups.Button(imp.transform, "Button", colour + " Boost"),
-                        "m_selectedHierarchy", SceneKit.Add(imp.transform, "Selected")
-                    };
-                }).ToArray());
+                GameObject boosts = Popups.BoostImps(t);
 
                 tk2dUIItem play = SceneKit.Add(t, "PlayButton", typeof(tk2dUIItem), typeof(tk2dSlicedSprite)).GetComponent<tk2dUIItem>();
                 go.GetComponent<PlayTeamGameController>().Set("m_canPlayText", "daily_challenge_play").Set("m_alreadyPlayedText", "daily_challenge_played")
