@@ -73,6 +73,23 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		GameCenterAPI.Instance.Initialise();
 	}
 
+	/// <summary>
+	/// What changed since the last save (settings, a lose popup's award, a continue used) is written to the
+	/// device when the app goes to the background or quits, so the next start shows what the player saw.
+	/// </summary>
+	private void OnApplicationPause(bool paused)
+	{
+		if (paused && SaveData.Instance.Initialised)
+		{
+			SaveData.Instance.SaveModels(SaveData.SaveType.LocalOnly);
+		}
+	}
+
+	private void OnApplicationQuit()
+	{
+		OnApplicationPause(true);
+	}
+
 	public bool IsInitialLoadComplete()
 	{
 		return m_initialLoadComplete;
@@ -279,7 +296,7 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		CurrencyManager.Instance.AwardCurrencyEarnedOnLevelEnd(true, transform);
 		SaveData.Instance.SaveModels(SaveData.SaveType.SyncUpToServer);
 
-		BackToAreaMapFromGame(level);
+		BackToAreaMapFromGame(level, true);
 	}
 
 	/// <summary>
@@ -321,6 +338,27 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 			SaveData.Instance.StatusModel.CurrentLevel++;
 		}
 		m_showLevelCompleteSequence = firstCompletion;
+		if (firstCompletion && level.GetShouldTrack() && string.IsNullOrEmpty(level.GetLevelSet()))
+		{
+			SendLevelMilestone(level.GetIndex() + 1);
+		}
+	}
+
+	/// <summary>
+	/// The attribution milestones of the main level set; AttributionManager sends each once per install.
+	/// </summary>
+	private static void SendLevelMilestone(int levelNumber)
+	{
+		switch (levelNumber)
+		{
+			case 1: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.AppFirstLevelComplete); break;
+			case 10: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.AppTenthLevelComplete); break;
+			case 25: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.CompleteLevel25); break;
+			case 35: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.CompleteLevel35); break;
+			case 50: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.CompleteLevel50); break;
+			case 100: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.CompleteLevel100); break;
+			case 150: AttributionManager.Instance.DoAttribution(AttributionManager.AttributionEvent.CompleteLevel150); break;
+		}
 	}
 
 	/// <summary>
@@ -333,11 +371,11 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 	}
 
 	/// <summary>
-	/// Ends the round so the same level can be offered again.
+	/// Ends the round and goes back to the map, from where the same level is offered again.
 	/// </summary>
 	public void PrepareToRetryCurrentLevel()
 	{
-		EndRound();
+		QuitCurrentRound();
 	}
 
 	private void EndRound()
@@ -361,7 +399,7 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 	/// Ends the round and shows the map with what the level changed: a newly completed level unlocks the
 	/// next, the last level of an area leads on to the next area, the last of all ends the game.
 	/// </summary>
-	public void BackToAreaMapFromGame(LevelReference level)
+	public void BackToAreaMapFromGame(LevelReference level, bool levelWon = false)
 	{
 		bool levelCompleteSequence = m_showLevelCompleteSequence;
 		m_showLevelCompleteSequence = false;
@@ -371,10 +409,10 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		{
 			OnShowAreaMapAfterLevel();
 		}
-		StartCoroutine(ShowMapAfterLevel(level, levelCompleteSequence));
+		StartCoroutine(ShowMapAfterLevel(level, levelCompleteSequence, levelWon));
 	}
 
-	private IEnumerator ShowMapAfterLevel(LevelReference level, bool levelCompleteSequence)
+	private IEnumerator ShowMapAfterLevel(LevelReference level, bool levelCompleteSequence, bool levelWon)
 	{
 		if (!levelCompleteSequence)
 		{
@@ -400,6 +438,11 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		if (levelCompleteSequence)
 		{
 			yield return StartCoroutine(FriendOvertakeHandler.Instance.OnNewLevelComplete(level));
+		}
+		// After a win the review prompt is tried; its own conditions decide whether it shows.
+		if (levelWon)
+		{
+			AskForReview.Instance.TryShowReviewPopup();
 		}
 	}
 

@@ -69,7 +69,7 @@ public class GameRuleMultiPlayGather : GameRules
 
     /// <summary>
     /// Order matters: end the match, show rewards, then the optional tutorial, move search and
-    /// daily popup.
+    /// daily popup; once they are closed the round ends and the map shows.
     /// </summary>
     public IEnumerator FinishLevel()
     {
@@ -83,6 +83,12 @@ public class GameRuleMultiPlayGather : GameRules
         Singleton<FindTeamMoveHandler>.Instance.TryFindMove();
 
         yield return StartCoroutine(Singleton<FindTeamMoveHandler>.Instance.TryShowDailyMovePopup());
+
+        while (Singleton<UIPopupManager>.Instance.IsCurrentlyShowingPopup)
+        {
+            yield return null;
+        }
+        Singleton<GameFlowCoordinator>.Instance.BackToAreaMapFromGame(lr);
     }
     
     private void AwardReward()

@@ -188,6 +188,38 @@ namespace Tests
             Assert.Equal(3, SaveData.Instance.ProgressModel.GetStarsForLevel(level));
             Assert.Equal(1, SaveData.Instance.StatusModel.CurrentLevel);
             Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
+            Assert.Equal(1, PlayerPrefsWrapper.GetInt("Attribution_AppFirstLevelComplete"));
+            Assert.NotEqual("AskForReviewPopup(Clone)", PopupName);
+        }
+
+        [Fact]
+        public void AWinAfterDaysOfPlayPastLevelFifteenAsksForAReview()
+        {
+            StartLevel(0, null, 16);
+            RunUntil(() => AskForReview.Instance.GetIsEnabled(), 10f);
+            SaveData.Instance.ProgressModel.FirstSessionBeganDateTime = DateTime.UtcNow.AddDays(-4);
+            SaveData.Instance.TutorialProgressModel.HasShownDailyChallengeTutorial = true;
+            Session.ScorePoints(1000, null, BoardEffects.EffectColor.None);
+            MatchLine("Red", 0, 0);
+            EngineHost.RunFor(150f);
+
+            Assert.Equal("AskForReviewPopup(Clone)", PopupName);
+        }
+
+        [Fact]
+        public void RetryingALostLevelWithNoLivesLeftGoesBackToTheMapAndOffersLives()
+        {
+            StartLevel(0);
+            SaveData.Instance.StatusModel.Lives = 1;
+            MatchLine("Red", 0, 0);
+            Tap("SettingsButton", 2f);
+            Tap("InGameSettingsPopup(Clone)/GiveUpButton", 2f);
+            Tap("MessagePopup(Clone)/TwoButtons/ConfirmButton", 2f);
+            Tap("LosePopup(Clone)/RetryButton", 3f);
+
+            Assert.False(GameFlowCoordinator.Instance.IsRoundRunning());
+            Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
+            Assert.Equal("LivesPopup(Clone)", PopupName);
         }
 
         [Theory]
@@ -309,6 +341,14 @@ namespace Tests
             MatchLine("Red", 0, 0);
             Assert.True(GameFlowCoordinator.Instance.IsMainPartOfRoundOver());
             Assert.Equal("TeamplayRewardDisplayController(Clone)", PopupName);
+
+            Tap("TeamplayRewardDisplayController(Clone)/AcceptButton", 3f);
+            if (PopupName == "FoundDailyChallengeMovePopup(Clone)")
+            {
+                Tap("FoundDailyChallengeMovePopup(Clone)/OkButton", 3f);
+            }
+            Assert.False(GameFlowCoordinator.Instance.IsRoundRunning());
+            Assert.Equal("MapScreen", UIScreenManager.Instance.ActiveScreen.name);
         }
 
         [Fact]

@@ -24,6 +24,21 @@ namespace Tests
         }
 
         [Fact]
+        public void WhatChangedSinceTheLastSaveIsKeptWhenTheAppGoesToTheBackgroundOrQuits()
+        {
+            StartGame();
+            MusicSFXMuteSettings.Instance.SetMuted(true, true);
+            m_commands.Run("pause");
+            RestartGame();
+            Assert.True(SaveData.Instance.SettingsModel.MusicMuted);
+
+            SaveData.Instance.StatusModel.SoftCurrency = 553;
+            m_commands.Run("quit");
+            RestartGame();
+            Assert.Equal(553, SaveData.Instance.StatusModel.SoftCurrency);
+        }
+
+        [Fact]
         public void ANewPlayerStaysLoggedOutAndSavesOnlyOnTheDevice()
         {
             StartGame();
