@@ -69,7 +69,7 @@ public class GameRuleMultiPlayGather : GameRules
 
     /// <summary>
     /// Order matters: end the match, show rewards, then the optional tutorial, move search and
-    /// daily popup; once they are closed the round ends and the map shows.
+    /// daily popup; once they are closed the round ends and the map shows, unless a retry began.
     /// </summary>
     public IEnumerator FinishLevel()
     {
@@ -88,7 +88,11 @@ public class GameRuleMultiPlayGather : GameRules
         {
             yield return null;
         }
-        Singleton<GameFlowCoordinator>.Instance.BackToAreaMapFromGame(lr);
+        // A paid retry from the reward popup has started a new round instead.
+        if (Singleton<GameFlowCoordinator>.Instance.IsMainPartOfRoundOver())
+        {
+            Singleton<GameFlowCoordinator>.Instance.BackToAreaMapFromGame(lr);
+        }
     }
     
     private void AwardReward()
