@@ -17,7 +17,6 @@ namespace Player
             // The store back-end sits under IAPOffers, which picks the one that supports the platform.
             SceneKit.Add(managers.GetComponentInChildren<IAPOffers>(true).transform, "GooglePlay", typeof(IAPOfferProvider_GooglePlay));
             SceneKit.Add<HandleInAppPurchasePopup>(managers, "HandleInAppPurchasePopup").Set("m_receivedMonehPopup", Popups.ReceivedCurrency());
-            SceneKit.Add<ServerCreditor>(managers, "ServerCreditor").Set("m_messagePrefab", ServerCreditorMessage());
 
             BuildShopScreen(screens);
         }
@@ -81,19 +80,6 @@ namespace Player
                     .Set("m_bannerHierarchy", banner).Set("m_bannerText", Text(banner.transform, "Text"))
                     .Set("m_hudElement", go.GetComponent<HighlightableHudElement>()).Set("m_newToaster", newToaster)
                     .Set("m_showInfoButtons", new[] { info }).Set("m_directToPurchaseButton", new[] { buy, buyOffer });
-            });
-        }
-
-        /// <summary>The inbox message of a server's currency credit.</summary>
-        private static GameObject ServerCreditorMessage()
-        {
-            return SceneKit.Prefab("ServerCreditorMessage", go =>
-            {
-                tk2dUIItem accept = Popups.Button(go.transform, "AcceptButton", null);
-                go.AddComponent<Message>().Set("m_acceptButtonUiItem", accept);
-                go.AddComponent<ServerCreditorMessageHelper>().Set("m_hardCurrencyButtonText", "server_credit_gems_button")
-                    .Set("m_softCurrencyButtonText", "server_credit_beans_button")
-                    .Set("m_buttonTextMesh", accept.GetComponentInChildren<tk2dTextMesh>()).Set("m_bodyTextMesh", Text(go.transform, "Body"));
             });
         }
 

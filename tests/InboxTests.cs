@@ -50,6 +50,7 @@ namespace Tests
             OpenInbox();
             int gems = SaveData.Instance.StatusModel.HardCurrency;
 
+            Assert.Single(Commands.Find("InboxPopup(Clone)/Messages").GetComponentsInChildren<ServerCreditorMessageHelper>());
             Assert.Equal("Collect 25 Gems", Commands.Find(Inbox + "ServerCreditMessage(Clone)/AcceptButton/Label").GetComponent<tk2dTextMesh>().text);
             Tap(Inbox + "ServerCreditMessage(Clone)/AcceptButton", 2f);
 
