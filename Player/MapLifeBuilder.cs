@@ -22,7 +22,8 @@ namespace Player
             SceneKit.Add<AssetVersionDebugger>(managers, "AssetVersionDebugger").Set("m_fpsDisplay", fps)
                 .Set("m_assetCatalogue", Get<AssetVersionCatalogue>(managers));
 
-            SceneKit.Add<SetLiquidAngle>(managers, "SetLiquidAngle");
+            // A bump is a jolt past gravity's 1 g, which a still device reads all the time.
+            SceneKit.Add<SetLiquidAngle>(managers, "SetLiquidAngle").Set("m_bumpThresholdValue", 1.5f);
             SceneKit.Add<TappableImpRegenController>(managers, "TappableImpRegenController");
             Get<AreaDataManager>(managers).Set("m_builtInAreaData", new[]
             {

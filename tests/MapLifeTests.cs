@@ -40,6 +40,15 @@ namespace Tests
             Assert.False(AskForReview.Instance.GetIsEnabled());
         }
 
+        [Fact]
+        public void AStillDeviceDoesNotSloshTheMapsBottles()
+        {
+            OpenMap();
+
+            Assert.NotNull(GameObject.Find("Area1Map/MapWorld/Bottle1"));
+            Assert.False(SetLiquidAngle.Instance.WasVerticalBump() || SetLiquidAngle.Instance.WasHorizontalBump());
+        }
+
         [Theory]
         [InlineData(3.0, true)]
         [InlineData(2.318, false)]
