@@ -275,7 +275,8 @@ namespace Player
                 cost.GetComponent<CostLabelDisplayController>().Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(cost.transform, "Value"));
                 go.GetComponent<LivesPopup>().Set("m_buyButtons", new[] { Popups.Button(go.transform, "RefillButton", "Refill Lives") })
                     .Set("m_costLabelDisplays", new[] { cost.GetComponent<CostLabelDisplayController>() })
-                    .Set("m_cannotGetLivesPopup", cannotGetLives)
+                    .Set("m_cannotGetLivesPopup", cannotGetLives).Set("m_offerVideoPopup",
+                        Popups.WatchAdForGems(null, "Watch a video for free lives?", WatchAdForGemsPopup.RewardType.Lives, 1))
                     .Set("m_dismissButtons", new[] { Popups.Button(go.transform, "CloseButton", "Close") });
                 SceneKit.Add<tk2dTextMesh>(go.transform, "Title").text = "Out of Lives";
                 FacebookBuilder.AddToLivesPopup(go.transform);

@@ -119,16 +119,22 @@ namespace Player
             });
         }
 
-        /// <summary>Offered when the player closes the gem shop without buying, if an ad is ready.</summary>
-        public static GameObject WatchAdForGems(GameObject receivedCurrency)
+        /// <summary>
+        /// Offered when the player closes the gem shop without buying, or the lives popup with no lives, if an ad is ready
+        /// (the lives offer shows no received-currency popup, which would name the lives as gems).
+        /// </summary>
+        public static GameObject WatchAdForGems(GameObject receivedCurrency, string title = "Watch a video for free gems?",
+            WatchAdForGemsPopup.RewardType reward = WatchAdForGemsPopup.RewardType.HardCurrency, int zoneIndex = 0)
         {
-            return Make(typeof(WatchAdForGemsPopup), go =>
+            GameObject popup = Make(typeof(WatchAdForGemsPopup), go =>
             {
-                ShopBuilder.Text(go.transform, "Title", "Watch a video for free gems?");
-                go.GetComponent<WatchAdForGemsPopup>().Set("m_receivedCurrencyPopup", receivedCurrency)
+                ShopBuilder.Text(go.transform, "Title", title);
+                go.GetComponent<WatchAdForGemsPopup>().Set("m_rewardType", reward).Set("m_zoneIndex", zoneIndex)
                     .Set("m_uiItem", Popups.Button(go.transform, "WatchButton", "Watch")).Set("m_popup", go.GetComponent<UIPopUp>())
                     .Set("m_closeButton", Popups.Button(go.transform, "CloseButton", "No Thanks"));
             });
+            popup.GetComponent<WatchAdForGemsPopup>().Set("m_receivedCurrencyPopup", receivedCurrency);
+            return popup;
         }
 
         /// <summary>The player is short of beans: how many, and the gems that would make them up.</summary>
