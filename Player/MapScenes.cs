@@ -203,7 +203,9 @@ namespace Player
         /// <summary>The map screen of the Bootstrap scene: what shows over the map.</summary>
         public static void BuildHud(Transform mapScreen, Transform managers)
         {
-            GameObject cannotGetLives = Popups.Notice("CannotGetLivesPopup", "Your lives are full!");
+            // Shown whenever the lives are too many for a refill, not only when they are full.
+            GameObject cannotGetLives = Popups.Notice("CannotGetLivesPopup", null);
+            LanguageProvider.Instance.GetNamedText("cannot_get_lives_body", text => cannotGetLives.transform.Find("Text").GetComponent<tk2dTextMesh>().text = text);
             GameObject livesPopup = LivesPopup(cannotGetLives);
 
             GameObject lives = SceneKit.Add(mapScreen, "Lives", typeof(LifeDisplayControl));

@@ -51,6 +51,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheLivesButtonOffersARefillWithNoLivesLeftAndOtherwiseSaysWhenItWill()
+        {
+            Boot();
+            Tap("StartScreen/m_startButton", 2f);
+            SaveData.Instance.StatusModel.Lives = 4;
+
+            Tap("LivesButton");
+            Assert.Equal("You still have lives to play! A refill is offered once they run out.",
+                Commands.Find("CannotGetLivesPopup(Clone)/Text").GetComponent<tk2dTextMesh>().text);
+            Tap("CannotGetLivesPopup(Clone)/OkButton");
+
+            SaveData.Instance.StatusModel.Lives = 0;
+            Tap("LivesButton");
+            Assert.Equal("LivesPopup(Clone)", ActivePopupName());
+        }
+
+        [Fact]
         public void DraggingTheMapScrollsItWithinItsExtents()
         {
             Boot();
