@@ -129,8 +129,10 @@ namespace Player
             GameObject start = SceneKit.Add(screens, "StartScreen", typeof(UIScreen), typeof(StartScreen));
             tk2dUIItem startButton = SceneKit.Add<tk2dUIItem>(start.transform, "m_startButton");
             SceneKit.Add<tk2dTextMesh>(startButton.transform, "Label").text = "Play";
+            tk2dUIItem quitButton = Popups.Button(start.transform, "QuitButton", "Quit");
+            quitButton.gameObject.AddComponent<QuitGameButton>().Set("m_uiItem", quitButton);
             start.GetComponent<StartScreen>().Set("m_startButton", startButton)
-                .Set("m_startButtonsToShow", new[] { startButton.gameObject })
+                .Set("m_startButtonsToShow", new[] { startButton.gameObject, quitButton.gameObject })
                 .Set("m_dailyRewardPopup", Popups.DailyReward());
 
             MapScenes.BuildHud(SceneKit.Add(screens, "MapScreen", typeof(UIScreen)).transform, managers);

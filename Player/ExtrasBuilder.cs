@@ -18,6 +18,8 @@ namespace Player
             BuildPostcards(root, managers);
 
             Resources.Register("Popups/PushNotificationPopup", PushNotificationPopup());
+            root.GetComponentInChildren<QuitGameButton>(true).Set("m_titleNamedTextKey", "quit_game_title").Set("m_bodyNamedTextKey", "quit_game_body")
+                .Set("m_confirmButtonNamedTextKey", "quit_game_confirm").Set("m_cancelButtonNamedTextKey", "quit_game_cancel");
             Get<AskForReview>(managers).Set("m_askPopup", AskForReviewPopup());
             Get<AskForReviewMessageHandler>(managers).Set("m_messagePrefab", ReviewMessage());
             Get<LifeRegenController>(managers).Set("m_notificationTitle", "notification_lives_full_title")
@@ -45,11 +47,9 @@ namespace Player
             postcard.GetComponent<FunnyPictureToaster>().Set("m_buttonGameObject", button.gameObject);
         }
 
-        /// <summary>What the map's settings popup lacks: email support, the quit confirmation's texts, the toggles' states and the language's font.</summary>
+        /// <summary>What the map's settings popup lacks: email support, the toggles' states and the language's font.</summary>
         public static void AddToSettingsPopup(Transform popup)
         {
-            popup.GetComponentInChildren<QuitGameButton>(true).Set("m_titleNamedTextKey", "quit_game_title").Set("m_bodyNamedTextKey", "quit_game_body")
-                .Set("m_confirmButtonNamedTextKey", "quit_game_confirm").Set("m_cancelButtonNamedTextKey", "quit_game_cancel");
             EmailSupportButtonController support = SceneKit.Add<EmailSupportButtonController>(popup, "Support");
             support.Set("m_titleText", ShopBuilder.Text(support.transform, "Title", "Need help?"))
                 .Set("m_faqButton", Popups.Button(support.transform, "SupportButton", "Email Support"));

@@ -305,7 +305,7 @@ namespace Player
             });
         }
 
-        /// <summary>The map's settings: music, sound and hints, deleting progress, quitting, and close.</summary>
+        /// <summary>The map's settings: music, sound and hints, deleting progress, and close.</summary>
         private static GameObject SettingsPopup()
         {
             return SceneKit.Prefab("SettingsPopup", go =>
@@ -319,8 +319,6 @@ namespace Player
                 hints.Set("m_toggle", Toggle(hints.transform, "HintsToggle", "Hints"));
                 DeleteProgressButton delete = SceneKit.Add<DeleteProgressButton>(t, "DeleteProgress");
                 delete.Set("m_uiItem", Popups.Button(delete.transform, "DeleteProgressButton", "Delete Progress"));
-                QuitGameButton quit = SceneKit.Add<QuitGameButton>(t, "Quit");
-                quit.Set("m_uiItem", Popups.Button(quit.transform, "QuitButton", "Quit"));
                 VersionNumbersLabel version = SceneKit.Add<VersionNumbersLabel>(t, "Version");
                 version.Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(version.transform, "Text"));
                 go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(t, "CloseButton", "Close") });

@@ -142,11 +142,11 @@ namespace Tests
             try
             {
                 StartGame();
-                Run("wait 3", "tap StartScreen/m_startButton", "wait 2", "tap Settings/SettingsButton", "wait 1");
-                Assert.Equal("CyrillicFont", Commands.Find("SettingsPopup(Clone)/CloseButton/Label").GetComponent<tk2dTextMesh>().font.name);
-
-                Run("tap QuitButton", "tap CloseButton", "wait 1");
+                Run("wait 3", "tap StartScreen/QuitButton", "wait 1");
                 Assert.Equal("Уже уходите?", Commands.Find("MessagePopup(Clone)/Title").GetComponent<tk2dTextMesh>().text);
+
+                Run("tap CancelButton", "tap StartScreen/m_startButton", "wait 2", "tap Settings/SettingsButton", "wait 1");
+                Assert.Equal("CyrillicFont", Commands.Find("SettingsPopup(Clone)/CloseButton/Label").GetComponent<tk2dTextMesh>().font.name);
             }
             finally
             {
