@@ -45,7 +45,12 @@ namespace Player
                         break;
                     case "press":
                         GUI.Press(Rest(words, 1));
-                        Frames(FramesAfterInput);
+                        Frames(1);
+                        if (GUI.DropUntakenPresses())
+                        {
+                            throw new ArgumentException("no enabled button or toggle '" + Rest(words, 1) + "' drawn");
+                        }
+                        Frames(FramesAfterInput - 1);
                         break;
                     case "tap":
                         Touch.Tap(Find(Arg(words, 1)));

@@ -29,10 +29,18 @@ namespace UnityEngine
             s_lines.Clear();
         }
 
-        /// <summary>Makes the button or toggle with this label answer pressed the next time it is drawn.</summary>
+        /// <summary>Makes the enabled button or toggle with this label answer pressed when the next frame draws it.</summary>
         public static void Press(string label)
         {
             s_pressed.Add(label);
+        }
+
+        /// <summary>Drops the presses that the last frame drew no enabled button or toggle for; true if there were any.</summary>
+        public static bool DropUntakenPresses()
+        {
+            bool untaken = s_pressed.Count > 0;
+            s_pressed.Clear();
+            return untaken;
         }
 
         internal static void Record(string kind, string text)
