@@ -118,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void GoingToTheBackgroundWithLivesToRegainSchedulesTheirReminderAndComingBackCancelsIt()
+        public void GoingToTheBackgroundWithLivesToRegainSchedulesTheirReminderAndComingBackOrStartingAgainCancelsIt()
         {
             StartGame();
             PlayerStatusModel status = SaveData.Instance.StatusModel;
@@ -131,6 +131,11 @@ namespace Tests
             Assert.True(reminder.SecondsFromNow >= 90 * 60);
 
             Run("resume");
+            Assert.Contains(reminder.Id, EtceteraAndroid.Cancelled);
+
+            Run("pause");
+            reminder = EtceteraAndroid.Scheduled.Last(n => n.Title == "Your lives are full!");
+            RestartGame();
             Assert.Contains(reminder.Id, EtceteraAndroid.Cancelled);
         }
 

@@ -161,7 +161,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Brings each behaviour under the object to the state its activity asks for: Awake once, then OnEnable or OnDisable.</summary>
+        /// <summary>
+        /// Brings each behaviour under the object to the state its activity asks for: Awake once, then OnEnable or OnDisable;
+        /// after its Awake, a behaviour is told once that the app runs (OnApplicationPause(false)), as the engine does as it starts.
+        /// </summary>
         private static void Refresh(GameObject go)
         {
             if (s_deferDepth > 0 || go.m_destroyed)
@@ -175,9 +178,9 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (active && !s_awoken.Contains(b))
+                bool waking = active && s_awoken.Add(b);
+                if (waking)
                 {
-                    s_awoken.Add(b);
                     Messages.Call(b, "Awake", null);
                 }
                 bool shouldBeEnabled = active && b.enabled && !b.m_destroyed;
@@ -188,6 +191,10 @@ namespace UnityEngine
                 else if (!shouldBeEnabled && s_enabledState.Remove(b))
                 {
                     Messages.Call(b, "OnDisable", null);
+                }
+                if (waking)
+                {
+                    Send(b, "OnApplicationPause", false);
                 }
                 if (!active && b is MonoBehaviour mb)
                 {
@@ -350,10 +357,15 @@ namespace UnityEngine
         {
             foreach (Behaviour b in LiveBehaviours())
             {
-                if (Messages.Call(b, message, value) is IEnumerator routine && b is MonoBehaviour mb)
-                {
-                    mb.StartCoroutine(routine);
-                }
+                Send(b, message, value);
+            }
+        }
+
+        private static void Send(Behaviour b, string message, object value)
+        {
+            if (Messages.Call(b, message, value) is IEnumerator routine && b is MonoBehaviour mb)
+            {
+                mb.StartCoroutine(routine);
             }
         }
 
