@@ -203,7 +203,9 @@ namespace Player
         /// <summary>The map screen of the Bootstrap scene: what shows over the map.</summary>
         public static void BuildHud(Transform mapScreen, Transform managers)
         {
-            GameObject cannotGetLives = Popups.Notice("CannotGetLivesPopup", "Your lives are full!");
+            // Shown whenever the lives are too many for a refill, not only when they are full.
+            GameObject cannotGetLives = Popups.Notice("CannotGetLivesPopup", null);
+            LanguageProvider.Instance.GetNamedText("cannot_get_lives_body", text => cannotGetLives.transform.Find("Text").GetComponent<tk2dTextMesh>().text = text);
             GameObject livesPopup = LivesPopup(cannotGetLives);
 
             GameObject lives = SceneKit.Add(mapScreen, "Lives", typeof(LifeDisplayControl));
@@ -275,7 +277,8 @@ namespace Player
                 cost.GetComponent<CostLabelDisplayController>().Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(cost.transform, "Value"));
                 go.GetComponent<LivesPopup>().Set("m_buyButtons", new[] { Popups.Button(go.transform, "RefillButton", "Refill Lives") })
                     .Set("m_costLabelDisplays", new[] { cost.GetComponent<CostLabelDisplayController>() })
-                    .Set("m_cannotGetLivesPopup", cannotGetLives)
+                    .Set("m_cannotGetLivesPopup", cannotGetLives).Set("m_offerVideoPopup",
+                        Popups.WatchAdForGems(null, "Watch a video for free lives?", WatchAdForGemsPopup.RewardType.Lives, 1))
                     .Set("m_dismissButtons", new[] { Popups.Button(go.transform, "CloseButton", "Close") });
                 SceneKit.Add<tk2dTextMesh>(go.transform, "Title").text = "Out of Lives";
                 FacebookBuilder.AddToLivesPopup(go.transform);
@@ -302,7 +305,7 @@ namespace Player
             });
         }
 
-        /// <summary>The map's settings: music, sound and hints, deleting progress, quitting, and close.</summary>
+        /// <summary>The map's settings: music, sound and hints, deleting progress, and close.</summary>
         private static GameObject SettingsPopup()
         {
             return SceneKit.Prefab("SettingsPopup", go =>
@@ -316,8 +319,6 @@ namespace Player
                 hints.Set("m_toggle", Toggle(hints.transform, "HintsToggle", "Hints"));
                 DeleteProgressButton delete = SceneKit.Add<DeleteProgressButton>(t, "DeleteProgress");
                 delete.Set("m_uiItem", Popups.Button(delete.transform, "DeleteProgressButton", "Delete Progress"));
-                QuitGameButton quit = SceneKit.Add<QuitGameButton>(t, "Quit");
-                quit.Set("m_uiItem", Popups.Button(quit.transform, "QuitButton", "Quit"));
                 VersionNumbersLabel version = SceneKit.Add<VersionNumbersLabel>(t, "Version");
                 version.Set("m_textMesh", SceneKit.Add<tk2dTextMesh>(version.transform, "Text"));
                 go.GetComponent<UIPopUp>().Set("m_dismissButtons", new[] { Popups.Button(t, "CloseButton", "Close") });

@@ -118,7 +118,7 @@ namespace Tests
         }
 
         [Fact]
-        public void GoingToTheBackgroundWithLivesToRegainSchedulesTheirReminderAndComingBackCancelsIt()
+        public void GoingToTheBackgroundWithLivesToRegainSchedulesTheirReminderAndComingBackOrStartingAgainCancelsIt()
         {
             StartGame();
             PlayerStatusModel status = SaveData.Instance.StatusModel;
@@ -132,6 +132,11 @@ namespace Tests
 
             Run("resume");
             Assert.Contains(reminder.Id, EtceteraAndroid.Cancelled);
+
+            Run("pause");
+            reminder = EtceteraAndroid.Scheduled.Last(n => n.Title == "Your lives are full!");
+            RestartGame();
+            Assert.Contains(reminder.Id, EtceteraAndroid.Cancelled);
         }
 
         [Fact]
@@ -142,11 +147,11 @@ namespace Tests
             try
             {
                 StartGame();
-                Run("wait 3", "tap StartScreen/m_startButton", "wait 2", "tap Settings/SettingsButton", "wait 1");
-                Assert.Equal("CyrillicFont", Commands.Find("SettingsPopup(Clone)/CloseButton/Label").GetComponent<tk2dTextMesh>().font.name);
-
-                Run("tap QuitButton", "tap CloseButton", "wait 1");
+                Run("wait 3", "tap StartScreen/QuitButton", "wait 1");
                 Assert.Equal("Уже уходите?", Commands.Find("MessagePopup(Clone)/Title").GetComponent<tk2dTextMesh>().text);
+
+                Run("tap CancelButton", "tap StartScreen/m_startButton", "wait 2", "tap Settings/SettingsButton", "wait 1");
+                Assert.Equal("CyrillicFont", Commands.Find("SettingsPopup(Clone)/CloseButton/Label").GetComponent<tk2dTextMesh>().font.name);
             }
             finally
             {
