@@ -113,5 +113,29 @@ namespace Tests
             Assert.Equal(softCurrency + 100, SaveData.Instance.StatusModel.SoftCurrency);
             Assert.False(DailyRewardManager.Instance.GetIsDailyRewardAvailable());
         }
+
+        [Fact]
+        public void FromTheirUnlockLevelColourBoostsAreOfferedBeforeALevelAndTheChosenOneIsChargedAndShownInTheRound()
+        {
+            StartAtProgress(4);
+            Tap("StartScreen/m_startButton", 2f);
+            Tap("DailyRewardPopup(Clone)/CollectButton", 2f);
+            int softCurrency = SaveData.Instance.StatusModel.SoftCurrency;
+
+            Tap("MapContentHolder/2");
+            Assert.NotNull(GameObject.Find("PreGamePopup(Clone)/Boosts/RedImp"));
+            Assert.Null(GameObject.Find("PreGamePopup(Clone)/Boosts/YellowImp"));
+            Tap("PreGamePopup(Clone)/CloseButton");
+            Tap("MapContentHolder/4");
+            Assert.NotNull(GameObject.Find("PreGamePopup(Clone)/Boosts/YellowImp"));
+            Assert.Null(GameObject.Find("PreGamePopup(Clone)/Boosts/BlueImp"));
+
+            Tap("PreGamePopup(Clone)/Boosts/RedImp/Button");
+            Assert.Equal(softCurrency - 300, SaveData.Instance.StatusModel.SoftCurrency);
+            Tap("PreGamePopup(Clone)/PlayButton", 2f);
+            Assert.Equal("RedPiece", SessionData.Instance.GetCurrentLevelSessionData().GetSelectedPreGameBoost().GetPieceType().name);
+            Assert.NotNull(GameObject.Find("GameScreen/ActiveBoost/RedImp"));
+            Assert.Null(GameObject.Find("GameScreen/ActiveBoost/YellowImp"));
+        }
     }
 }
