@@ -217,6 +217,7 @@ public class BoardTutorialRunner : Singleton<BoardTutorialRunner>
         }
 
         Singleton<SaveData>.Instance.TutorialProgressModel.MarkTutorialAsComplete(id);
+        Singleton<SaveData>.Instance.SaveModels();
         Finish();
     }
 

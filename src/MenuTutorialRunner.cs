@@ -93,6 +93,7 @@ public class MenuTutorialRunner : Singleton<MenuTutorialRunner>
         {
             m_currentMenuTutorial = mt;
             SaveData.Instance.TutorialProgressModel.MarkTutorialAsComplete(mt.GetId());
+            SaveData.Instance.SaveModels();
             StartCoroutine(DoTutorial());
         }
     }

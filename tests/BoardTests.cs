@@ -51,6 +51,8 @@ namespace Tests
             }
             UnityEngine.Random.seed = 11;
             SaveData.Instance.SettingsModel.UnlockAllBoostsAndCombos = true;
+            // Level 1's board tutorial would hold the board to its own swap: these rounds are a player's who has seen it.
+            SaveData.Instance.TutorialProgressModel.MarkTutorialAsComplete("Board_Level001");
             GameFlowCoordinator.Instance.SelectLevel(new LevelReference(levelSet, index), true);
             EngineHost.RunFor(1f);
             foreach (GameBoardSpace space in Board.GetSpaces())

@@ -118,6 +118,35 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFirstLevelTeachesItsSwapAndTheFourthLevelsPopupTheUpgradesEachOnceEvenAfterARestart()
+        {
+            StartGame();
+            Run("wait 3", "tap StartScreen/m_startButton", "wait 2", "tap MapContentHolder/0", "wait 1", "tap PlayButton", "wait 3");
+            Assert.Equal("Welcome! Line up three or more pieces of one colour to brew a potion.", Speech());
+            Run("tap m_continueButton", "wait 0.5", "tap m_continueButton", "wait 0.5");
+            Assert.False(BoardTutorialRunner.Instance.IsSwapAllowed(0, 0, 1, 0));
+            Run("drag Space3_4 72 0", "wait 4");
+            Assert.StartsWith("Well done!", Speech());
+            Run("tap m_continueButton", "wait 0.5");
+            Assert.False(BoardTutorialRunner.Instance.GetIsTutorialRunning());
+            Assert.True(SessionData.Instance.GetCurrentLevelSessionData().GetScore() > 0);
+
+            RestartGame();
+            GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 3));
+            Run("wait 1");
+            Assert.Equal("Finding this one tricky? Permanent upgrades help on every level.", Speech());
+
+            RestartGame();
+            GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 3));
+            Run("wait 1", "tap PreGamePopup(Clone)/CloseButton", "wait 1");
+            GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 0), true);
+            Run("wait 3");
+            Assert.Null(Speech());
+            Assert.False(BoardTutorialRunner.Instance.GetIsTutorialRunning());
+            Assert.Equal(new[] { "Board_Level001", "Menu_PermanentUpgrades" }, SaveData.Instance.TutorialProgressModel.m_completedTutorialIds);
+        }
+
+        [Fact]
         public void GoingToTheBackgroundWithLivesToRegainSchedulesTheirReminderAndComingBackCancelsIt()
         {
             StartGame();
