@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -176,6 +177,8 @@ namespace Tests
 
                 Run("tap QuitButton", "tap CloseButton", "wait 1");
                 Assert.Equal("Уже уходите?", Commands.Find("MessagePopup(Clone)/Title").GetComponent<tk2dTextMesh>().text);
+                JObject english = JObject.Parse(Resources.Load<TextAsset>("LanguageData").text);
+                Assert.All(english.Descendants().OfType<JProperty>().Where(p => p.Name == "Key"), key => Assert.True(LanguageProvider.Instance.NamedTextKeyExists((string)key.Value), (string)key.Value));
             }
             finally
             {
