@@ -77,6 +77,27 @@ namespace Tests
         }
 
         [Fact]
+        public void TheMoreLivesPackGrantsATimedBonusThatIsKeptUntilItExpires()
+        {
+            OpenShop();
+            Status.SoftCurrency = 900;
+
+            TapTile("pack_increase_life_cap", "ForSale/BuyButton");
+            DateTime expiry = SaveData.Instance.BoostModel.TimedBonusExpiryTimes[TimedBonusTypes.UnlimitedLives];
+            Assert.InRange(expiry, DateTime.UtcNow.AddHours(2).AddMinutes(-1), DateTime.UtcNow.AddHours(2));
+            EngineHost.Reset();
+            Scenes.Start();
+            WaitUntil(() => SaveData.Instance != null && SaveData.Instance.Initialised);
+            EngineHost.RunFor(1f);
+            Assert.Equal(expiry, SaveData.Instance.BoostModel.TimedBonusExpiryTimes[TimedBonusTypes.UnlimitedLives]);
+
+            SaveData.Instance.BoostModel.TimedBonusExpiryTimes[TimedBonusTypes.UnlimitedLives] = DateTime.UtcNow;
+            EngineHost.RunFor(0.1f);
+            Assert.Empty(SaveData.Instance.BoostModel.TimedBonusExpiryTimes);
+            Assert.Equal("{}", SaveData.Instance.BoostModel.TimedBonusExpiryTimesString);
+        }
+
+        [Fact]
         public void ShortBeansAreToppedUpWithGemsOnlyWhenThePlayerAgrees()
         {
             OpenShop();
