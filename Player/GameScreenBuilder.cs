@@ -134,7 +134,7 @@ namespace Player
             ComboCauldronCharacter cauldron = SceneKit.Add<ComboCauldronCharacter>(gameScreen, "ComboCauldron");
             cauldron.Set("m_fillLevels", new[] { Fill(cauldron, 1), Fill(cauldron, 2), Fill(cauldron, 3) });
             board.GetComponent<ComboTracker>().Set("m_comboCauldron", cauldron).Set("m_ruleSelection", rules.GetComponent<GameRuleSelection>())
-                .Set("m_validCombosREF", Array.ConvertAll(new[] { "Red", "Yellow", "Blue", "Purple", "Orange", "Green" },
+                .Set("m_validCombosREF", Array.ConvertAll(new[] { "Red", "Yellow", "Blue", "Purple", "Orange", "Green", "Halloween" },
                     c => new ComboHarvestableReference(null) { ResourcePath = "Combos/" + c + "Combo" }))
                 .Set("m_reactionTypes", ComboReactions(board, movesCounter, score, effect));
 
@@ -180,7 +180,24 @@ namespace Player
                         new BehaviourModificationReference(null) { ResourcePath = "BehaviourModifications/Bomb" } })
                     .Set("m_piecesToDestroyREF", new[] { new PieceTypeReference(null) { ResourcePath = "PieceTypes/RockPiece" } }),
                 SceneKit.Add<EarnCurrencyComboReaction>(reactions, "AddBeans").Set("m_resultType", ComboHarvestable.ComboResultType.AddBeans),
+                SceneKit.Add<HalloweenSpecialComboReaction>(reactions, "SpecialEvent").Set("m_resultType", ComboHarvestable.ComboResultType.SpecialEventCombo)
+                    .Set("m_gameBoard", gameBoard).Set("m_fxPrefab", effect).Set("m_treatChance0To1", 0.5f)
+                    .Set("m_bombMod", new BehaviourModificationReference(null) { ResourcePath = "BehaviourModifications/Bomb" }).Set("m_minBombRange", 8).Set("m_maxBombRange", 12)
+                    .Set("m_rainbowPiece", new PieceTypeReference(null) { ResourcePath = "PieceTypes/RainbowPiece" }).Set("m_trickOrTreatSpinner", TrickOrTreatSpinner()),
             };
+        }
+
+        /// <summary>The Halloween combo's spinner: it plays a trick or a treat clip, then goes.</summary>
+        private static GameObject TrickOrTreatSpinner()
+        {
+            return SceneKit.Prefab("TrickOrTreatSpinner", go =>
+            {
+                AnimationClip treat = new AnimationClip { name = "Treat", length = 3f };
+                AnimationClip trick = new AnimationClip { name = "Trick", length = 3f };
+                go.GetComponent<TrickOrTreatSpinner>().Set("m_treatAnimations", new[] { treat }).Set("m_trickAnimations", new[] { trick })
+                    .Set("m_completeBeforeEndTime", 0.5f)
+                    .Set("m_animation", go.AddComponent<Animation>().Set("m_clips", new[] { treat, trick }).Set("m_playAutomatically", false));
+            }, typeof(TrickOrTreatSpinner));
         }
 
         /// <summary>The in-game boost buttons (remove a piece, swap two), the boosts they start, and the settings button.</summary>

@@ -178,6 +178,21 @@ namespace Tests
         }
 
         [Fact]
+        public void InAnEventRoundThreeWhiteMatchesMakeTheHalloweenComboWhoseTrickPutsBombsOnTheBoard()
+        {
+            StartLevel(0, "Halloween", 3);
+            HalloweenSpecialComboReaction.s_forceNextTrick = true;
+            MatchLine("White", 0, 0);
+            MatchLine("White", 3, 4);
+            MatchLine("White", 0, 2);
+            EngineHost.RunFor(6f);
+
+            Assert.Equal(1, Session.GetCombosAchievedForPiece("WhitePiece"));
+            Assert.Equal(1, SceneKit.Get<int>(Session, "m_trickCombos"));
+            Assert.Equal(3, Board.GetSpaces().Cast<GameBoardSpace>().Count(s => s.GetActivePiece() != null && s.GetActivePiece().GetBehaviourModification() != null));
+        }
+
+        [Fact]
         public void ReachingTheScoreWinsSavesProgressAndUnlocksTheNextLevel()
         {
             StartLevel(0);
