@@ -51,6 +51,8 @@ namespace Tests
             }
             UnityEngine.Random.seed = 11;
             SaveData.Instance.SettingsModel.UnlockAllBoostsAndCombos = true;
+            // Level 1's board tutorial would hold the board to its own swap: these rounds are a player's who has seen it.
+            SaveData.Instance.TutorialProgressModel.MarkTutorialAsComplete("Board_Level001");
             GameFlowCoordinator.Instance.SelectLevel(new LevelReference(levelSet, index), true);
             EngineHost.RunFor(1f);
             foreach (GameBoardSpace space in Board.GetSpaces())
@@ -173,6 +175,21 @@ namespace Tests
 
             Assert.Equal(1, Session.GetCombosAchievedForPiece("RedPiece"));
             Assert.Equal(18, GUIGameInterface.Instance.GetMovesRemaining());
+        }
+
+        [Fact]
+        public void InAnEventRoundThreeWhiteMatchesMakeTheHalloweenComboWhoseTrickPutsBombsOnTheBoard()
+        {
+            StartLevel(0, "Halloween", 3);
+            HalloweenSpecialComboReaction.s_forceNextTrick = true;
+            MatchLine("White", 0, 0);
+            MatchLine("White", 3, 4);
+            MatchLine("White", 0, 2);
+            EngineHost.RunFor(6f);
+
+            Assert.Equal(1, Session.GetCombosAchievedForPiece("WhitePiece"));
+            Assert.Equal(1, SceneKit.Get<int>(Session, "m_trickCombos"));
+            Assert.Equal(3, Board.GetSpaces().Cast<GameBoardSpace>().Count(s => s.GetActivePiece() != null && s.GetActivePiece().GetBehaviourModification() != null));
         }
 
         [Fact]

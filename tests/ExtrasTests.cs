@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -118,6 +119,35 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFirstLevelTeachesItsSwapAndTheFourthLevelsPopupTheUpgradesEachOnceEvenAfterARestart()
+        {
+            StartGame();
+            Run("wait 3", "tap StartScreen/m_startButton", "wait 2", "tap MapContentHolder/0", "wait 1", "tap PlayButton", "wait 3");
+            Assert.Equal("Welcome! Line up three or more pieces of one colour to brew a potion.", Speech());
+            Run("tap m_continueButton", "wait 0.5", "tap m_continueButton", "wait 0.5");
+            Assert.False(BoardTutorialRunner.Instance.IsSwapAllowed(0, 0, 1, 0));
+            Run("drag Space3_4 72 0", "wait 4");
+            Assert.StartsWith("Well done!", Speech());
+            Run("tap m_continueButton", "wait 0.5");
+            Assert.False(BoardTutorialRunner.Instance.GetIsTutorialRunning());
+            Assert.True(SessionData.Instance.GetCurrentLevelSessionData().GetScore() > 0);
+
+            RestartGame();
+            GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 3));
+            Run("wait 1");
+            Assert.Equal("Finding this one tricky? Permanent upgrades help on every level.", Speech());
+
+            RestartGame();
+            GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 3));
+            Run("wait 1", "tap PreGamePopup(Clone)/CloseButton", "wait 1");
+            GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 0), true);
+            Run("wait 3");
+            Assert.Null(Speech());
+            Assert.False(BoardTutorialRunner.Instance.GetIsTutorialRunning());
+            Assert.Equal(new[] { "Board_Level001", "Menu_PermanentUpgrades" }, SaveData.Instance.TutorialProgressModel.m_completedTutorialIds);
+        }
+
+        [Fact]
         public void GoingToTheBackgroundWithLivesToRegainSchedulesTheirReminderAndComingBackOrStartingAgainCancelsIt()
         {
             StartGame();
@@ -152,6 +182,8 @@ namespace Tests
 
                 Run("tap CancelButton", "tap StartScreen/m_startButton", "wait 2", "tap Settings/SettingsButton", "wait 1");
                 Assert.Equal("CyrillicFont", Commands.Find("SettingsPopup(Clone)/CloseButton/Label").GetComponent<tk2dTextMesh>().font.name);
+                JObject english = JObject.Parse(Resources.Load<TextAsset>("LanguageData").text);
+                Assert.All(english.Descendants().OfType<JProperty>().Where(p => p.Name == "Key"), key => Assert.True(LanguageProvider.Instance.NamedTextKeyExists((string)key.Value), (string)key.Value));
             }
             finally
             {
