@@ -217,7 +217,6 @@ public class BoardTutorialRunner : Singleton<BoardTutorialRunner>
         }
 
         Singleton<SaveData>.Instance.TutorialProgressModel.MarkTutorialAsComplete(id);
-        Singleton<SaveData>.Instance.SaveModels();
         Finish();
     }
 

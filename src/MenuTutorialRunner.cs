@@ -93,7 +93,6 @@ public class MenuTutorialRunner : Singleton<MenuTutorialRunner>
         {
             m_currentMenuTutorial = mt;
             SaveData.Instance.TutorialProgressModel.MarkTutorialAsComplete(mt.GetId());
-            SaveData.Instance.SaveModels();
             StartCoroutine(DoTutorial());
         }
     }

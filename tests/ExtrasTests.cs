@@ -132,11 +132,13 @@ namespace Tests
             Assert.False(BoardTutorialRunner.Instance.GetIsTutorialRunning());
             Assert.True(SessionData.Instance.GetCurrentLevelSessionData().GetScore() > 0);
 
+            Run("quit");
             RestartGame();
             GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 3));
             Run("wait 1");
             Assert.Equal("Finding this one tricky? Permanent upgrades help on every level.", Speech());
 
+            Run("quit");
             RestartGame();
             GameFlowCoordinator.Instance.SelectLevel(new LevelReference(null, 3));
             Run("wait 1", "tap PreGamePopup(Clone)/CloseButton", "wait 1");
