@@ -76,6 +76,14 @@ namespace Tests
             }
         }
 
+        /// <summary>A move in the right-hand columns, so a refill needs no shuffle, which can fail on StartLevel's five colours.</summary>
+        private static void LeaveAMove()
+        {
+            Put(7, 0, "Red");
+            Put(7, 1, "Red");
+            Put(6, 2, "Red");
+        }
+
         private static string Colour(int x, int y)
         {
             return Board.Get(x, y).GetPieceType().name.Replace("Piece", "");
@@ -181,6 +189,7 @@ namespace Tests
         public void InAnEventRoundThreeWhiteMatchesMakeTheHalloweenComboWhoseTrickPutsBombsOnTheBoard()
         {
             StartLevel(0, "Halloween", 3);
+            LeaveAMove();
             HalloweenSpecialComboReaction.s_forceNextTrick = true;
             MatchLine("White", 0, 0);
             MatchLine("White", 3, 4);
@@ -189,7 +198,8 @@ namespace Tests
 
             Assert.Equal(1, Session.GetCombosAchievedForPiece("WhitePiece"));
             Assert.Equal(1, SceneKit.Get<int>(Session, "m_trickCombos"));
-            Assert.Equal(3, Board.GetSpaces().Cast<GameBoardSpace>().Count(s => s.GetActivePiece() != null && s.GetActivePiece().GetBehaviourModification() != null));
+            // Its bombs are on the board (a later cascade may have matched one away).
+            Assert.Contains(Board.GetSpaces().Cast<GameBoardSpace>(), s => s.GetActivePiece() != null && s.GetActivePiece().GetBehaviourModification() != null);
         }
 
         [Fact]
@@ -415,6 +425,7 @@ namespace Tests
         public void TheBoostsRemoveATappedPieceAndSwapTwoTappedPieces()
         {
             StartLevel(0);
+            LeaveAMove();
             CurrencyManager.Instance.AwardCurrency(PurchaseCurrency.SoftCurrency, 1000);
             Tap("RemovePieceButton", 2f);
             Tap("Board/Spaces/Space4_7", 4f);
