@@ -34,18 +34,12 @@ namespace Tests
         /// <summary>Boots the game and starts a level; its coloured pieces are then laid out so that no line is made.</summary>
         private static void StartLevel(int index, string levelSet = null, int currentLevel = 0)
         {
-            Scenes.Start();
-            EngineHost.RunFor(5f);
             if (currentLevel > 0)
             {
-                for (int i = 0; i < currentLevel; i++)
-                {
-                    SaveData.Instance.ProgressModel.LevelCompleted(new LevelReference(null, i), 100, 1);
-                }
-                SaveData.Instance.StatusModel.CurrentLevel = currentLevel;
-                SaveData.Instance.SaveModels(SaveData.SaveType.LocalOnly);
-                EngineHost.Reset();
-                PlayerPrefs.Reload();
+                StartAtProgress(currentLevel);
+            }
+            else
+            {
                 Scenes.Start();
                 EngineHost.RunFor(5f);
             }

@@ -44,6 +44,23 @@ namespace Tests
             RunUntil(() => SaveData.Instance != null && SaveData.Instance.Initialised && GameObject.Find("StartScreen/m_startButton") != null, 30f);
         }
 
+        /// <summary>A player who has completed the levels before the given one starts the game again.</summary>
+        protected static void StartAtProgress(int currentLevel)
+        {
+            Player.Scenes.Start();
+            EngineHost.RunFor(5f);
+            for (int i = 0; i < currentLevel; i++)
+            {
+                SaveData.Instance.ProgressModel.LevelCompleted(new LevelReference(null, i), 100, 1);
+            }
+            SaveData.Instance.StatusModel.CurrentLevel = currentLevel;
+            SaveData.Instance.SaveModels(SaveData.SaveType.LocalOnly);
+            EngineHost.Reset();
+            PlayerPrefs.Reload();
+            Player.Scenes.Start();
+            EngineHost.RunFor(5f);
+        }
+
         /// <summary>Closes the app and starts it again on the same data, as a player's second start.</summary>
         protected static void RestartGame()
         {

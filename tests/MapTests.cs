@@ -15,23 +15,6 @@ namespace Tests
             EngineHost.RunFor(5f);
         }
 
-
-
-        /// <summary>A player who has completed the levels before the given one starts the game again.</summary>
-        private static void StartAtProgress(int currentLevel)
-        {
-            Boot();
-            for (int i = 0; i < currentLevel; i++)
-            {
-                SaveData.Instance.ProgressModel.LevelCompleted(new LevelReference(null, i), 100, 1);
-            }
-            SaveData.Instance.StatusModel.CurrentLevel = currentLevel;
-            SaveData.Instance.SaveModels(SaveData.SaveType.LocalOnly);
-            EngineHost.Reset();
-            PlayerPrefs.Reload();
-            Boot();
-        }
-
         [Fact]
         public void StartButtonOpensTheMapWhereTheCurrentLevelOffersItsPreGamePopup()
         {
