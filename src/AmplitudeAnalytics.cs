@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text;
 using ZalviZo;
 using UnityEngine;
@@ -471,7 +472,7 @@ public class AmplitudeAnalytics : Singleton< AmplitudeAnalytics >
 	                
 	                bool facebookPayment = false;
 	                
-	                if ( data.ContainsKey( "FacebookPayment" ) )
+	                if ( data.ContainsKey( "facebook_payment" ) )
 	                    facebookPayment = (bool)data[ "facebook_payment" ];	                
 	                
 	                // FacebookPayment is always present and defaults to false.
@@ -510,7 +511,7 @@ public class AmplitudeAnalytics : Singleton< AmplitudeAnalytics >
 	                
 	                bool facebookPayment = false;
 	                
-	                if ( data.ContainsKey( "FacebookPayment" ) )
+	                if ( data.ContainsKey( "facebook_payment" ) )
 	                    facebookPayment = (bool)data[ "facebook_payment" ];	                
 	                
 	                analyticsData.Add( "FacebookPayment", facebookPayment );
@@ -1403,10 +1404,17 @@ public class AmplitudeAnalytics : Singleton< AmplitudeAnalytics >
 	    
 	        if ( PlayerPrefsWrapper.HasKey( s_lastBalanceReportedKey ) )
             {
-                DateTime timeReported = DateTime.Parse( PlayerPrefsWrapper.GetString( s_lastBalanceReportedKey ) );
+                DateTime timeReported;
                 // This needs 24 full hours. A report stored at 10:00 is not repeated until 10:00
                 // the next day, and at 09:59 nothing is sent.
-                sendBalance = DateTime.UtcNow.Subtract( timeReported ).TotalHours >= 24;
+                if( DateTime.TryParse( PlayerPrefsWrapper.GetString( s_lastBalanceReportedKey ), CultureInfo.InvariantCulture, DateTimeStyles.None, out timeReported ) )
+                {
+                    sendBalance = DateTime.UtcNow.Subtract( timeReported ).TotalHours >= 24;
+                }
+                else
+                {
+                    sendBalance = true;
+                }
             }
             else
             {
@@ -1421,10 +1429,10 @@ public class AmplitudeAnalytics : Singleton< AmplitudeAnalytics >
                 
                 SendEvent( "OnBalance", data );
                 
-                // The time is stored only after the event is sent, as a string that DateTime.Parse
+                // The time is stored only after the event is sent, as a string that DateTime.TryParse
                 // above reads back. Unlike the Facebook id, it is not followed by an explicit
                 // Save.
-                PlayerPrefsWrapper.SetString( s_lastBalanceReportedKey, DateTime.UtcNow.ToString() );
+                PlayerPrefsWrapper.SetString( s_lastBalanceReportedKey, DateTime.UtcNow.ToString( CultureInfo.InvariantCulture ) );
             
             }
             
