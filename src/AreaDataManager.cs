@@ -83,8 +83,8 @@ public class AreaDataManager : ZalviZo.Singleton<AreaDataManager>
     public int GetAreaIndexForLevelSetProgress(string levelSet)
     {
         int progress = GetLevelProgressForLevelSet(levelSet);
-        // Uses the main set's areas for every level set.
-        return m_allAreaData.Get().GetAreaIndexFor(progress);
+        // Uses the areas of the requested level set.
+        return GetAllAreaData(levelSet).GetAreaIndexFor(progress);
     }
 
     public int GetLevelProgressForLevelSet(string levelSet)
