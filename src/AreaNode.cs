@@ -40,6 +40,7 @@ public class AreaNode : MonoBehaviour
 
     List<MiniMapFriendNode> m_friendNodesForThisArea;
     FriendMapDisplay m_friendMapDisplay = null;
+    List<FriendMapDisplay> m_friendMapDisplays = new List<FriendMapDisplay>();
 
     bool m_isUnlocked = false;
     float m_progressThroughAreaAsFloat;
@@ -124,16 +125,20 @@ public class AreaNode : MonoBehaviour
 
     public void ClearFriends()
     {
-        if(m_friendMapDisplay != null)
+        foreach(FriendMapDisplay display in m_friendMapDisplays)
         {
-            Destroy(m_friendMapDisplay.gameObject);
-            m_friendMapDisplay = null;
+            if(display != null)
+            {
+                Destroy(display.gameObject);
+            }
         }
+        m_friendMapDisplays.Clear();
+        m_friendMapDisplay = null;
     }
 
     /// <summary>
-    /// Spawns one display for each level that has friends on it. Only the last spawned display is
-    /// kept in m_friendMapDisplay, so ClearFriends destroys only that one.
+    /// Spawns one display for each level that has friends on it. Every spawned display is kept in
+    /// m_friendMapDisplays, so ClearFriends destroys all of them.
     /// </summary>
     public void DisplayFriends(List<PlayerStatusModel> friendStatusModels)
     {
@@ -152,6 +157,7 @@ public class AreaNode : MonoBehaviour
                     GameObject friendDisplayInstance = SpawningHelpers.InstantiateUnderWithPrefabTransforms(m_friendNodesForThisArea[i].GetPrefab(), m_friendNodesForThisArea[i].transform);
                     
                     m_friendMapDisplay = friendDisplayInstance.GetComponent<FriendMapDisplay>();
+                    m_friendMapDisplays.Add(m_friendMapDisplay);
 
                     // Depth grows by 10 per absolute level, so displays on later levels draw in
                     // front of earlier ones.
