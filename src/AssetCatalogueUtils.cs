@@ -69,9 +69,8 @@ public static class AssetCatalogueUtils
         if (charTexture != null)
         {
             doesCharTextureExist = true;
-            // Copies the material so the texture change does not touch other renderers that share
-            // it.
-            spriteRenderer.material = Object.Instantiate(spriteRenderer.material) as Material;
+            // The material getter gives the renderer its own copy, so the texture change does not touch
+            // other renderers that share it.
             // Sets the tint to white, which also resets alpha to full; the DontModifyAlpha variant
             // leaves the tint alone.
             spriteRenderer.material.SetColor("_Tint", Color.white);
@@ -89,7 +88,6 @@ public static class AssetCatalogueUtils
         if (charTexture != null)
         {
             doesCharTextureExist = true;
-            spriteRenderer.material = Object.Instantiate(spriteRenderer.material) as Material;
             spriteRenderer.material.mainTexture = charTexture;
         }
         return doesCharTextureExist;
