@@ -142,7 +142,7 @@ public class AssetVersionCatalogue : ZalviZo.Singleton<AssetVersionCatalogue>
         }       
 
         //Fire new data here to force any loading TVs to clear their asset list
-        OnAnyNewData();
+        if(OnAnyNewData != null) OnAnyNewData();
 
         //Take a crack at memory cleanup...
         Resources.UnloadUnusedAssets();
@@ -370,7 +370,7 @@ public class AssetVersionCatalogue : ZalviZo.Singleton<AssetVersionCatalogue>
         System.GC.WaitForPendingFinalizers();
 
 
-        OnAnyNewData();
+        if(OnAnyNewData != null) OnAnyNewData();
 
         //Save our changes
         SaveAssetList();
@@ -445,7 +445,7 @@ public class AssetVersionCatalogue : ZalviZo.Singleton<AssetVersionCatalogue>
 
                 yield return StartCoroutine(downloader);
 
-                if (downloader.Response.IsSuccess)
+                if (downloader.Response != null && downloader.Response.IsSuccess)
                 {
                     da.Status = "DONE";
 
@@ -783,6 +783,11 @@ public class AssetVersionCatalogue : ZalviZo.Singleton<AssetVersionCatalogue>
                     //No one wanted it, just remove it from the asset list...
                     FileSystem.Provider.Delete(da.GetPath(), FileSystem.FileType.FileCacheHighImportance);
                     m_cachedAssets.Remove(da);
+                    if(assetBundle != null && m_loadedAssetBundles.ContainsKey(da.FileIdentifier))
+                    {
+                        m_loadedAssetBundles[da.FileIdentifier].Unload(false);
+                        m_loadedAssetBundles.Remove(da.FileIdentifier);
+                    }
                 }
             }
 
