@@ -14,7 +14,7 @@ public class BigTextMessageHelper : MonoBehaviour
     public void Setup ( ParseMessage pm )
     {
 		m_bigTextData = BigTextMessageHandler.Instance.GetBigTextDataForCurrentLocale(pm);
-        m_textMesh.text = m_bigTextData.TitleText;
+        m_textMesh.text = m_bigTextData != null ? m_bigTextData.TitleText : string.Empty;
     }
 
 	private void Start ()
