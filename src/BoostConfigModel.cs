@@ -76,7 +76,7 @@ public class BoostConfigModel
     }
     
 	/// <summary>
-	/// Maps a boost type to its config entry. White has no case here, so it falls to the default.
+	/// Maps a boost type to its config entry.
 	/// </summary>
 	public BoostData GetDataForBoostType(BoostType boostType)
     {
@@ -98,8 +98,10 @@ public class BoostConfigModel
                 return YellowBiasData;
             case BoostType.RemovePiece:
                 return RemovePieceBiasData;
+            case BoostType.White:
+                return WhiteBiasData;
             default:
-                // Unlisted boost types, White among them, give null.
+                // Unlisted boost types give null.
                 return null;
         }
     }
