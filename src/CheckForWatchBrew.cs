@@ -12,6 +12,7 @@ public class CheckForWatchBrew : MonoBehaviour
     private GameObject m_brewReceivedPopup;
     private int m_numPotionsReceived;
     private MessageData m_messageData;
+    private Coroutine m_receiveCoroutine;
 
     IEnumerator Start()
     {
@@ -36,7 +37,11 @@ public class CheckForWatchBrew : MonoBehaviour
     /// </summary>
     void TryReceiveGems(string numGemsString)
     {
-        StartCoroutine(TryReceiveGemsCoroutine(numGemsString));
+        if (m_receiveCoroutine != null)
+        {
+            StopCoroutine(m_receiveCoroutine);
+        }
+        m_receiveCoroutine = StartCoroutine(TryReceiveGemsCoroutine(numGemsString));
     }
 
     IEnumerator TryReceiveGemsCoroutine(string numGemsString)
