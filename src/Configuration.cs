@@ -52,6 +52,7 @@ public class Configuration : Singleton<Configuration> {
 
 		string localeName = null;
 		// Uses the Android Java Locale API, so this only runs on an Android device.
+		if (Application.platform == RuntimePlatform.Android)
 		using (AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale")) {
 			using (AndroidJavaObject locale = localeClass.CallStatic<AndroidJavaObject>("getDefault")) {
 				localeName = locale.Call<string>("toString");
