@@ -21,6 +21,17 @@ public class ConsumeLivesReceivedMessageHandler : MonoBehaviour
     }
 
     /// <summary>
+    /// Raises the destroy event.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (LifeGiftingManager.Instance != null)
+        {
+            LifeGiftingManager.Instance.OnRefresh -= RefreshLivesReceived;
+        }
+    }
+
+    /// <summary>
     /// Refreshes the lives received.
     /// </summary>
     private void RefreshLivesReceived()
