@@ -117,9 +117,9 @@ public class DamagePatterns : MonoBehaviour
                     {
                         for (int y = -thickness; y <= thickness; ++y)
                         {
-                            // Earlier rounds' spaces are included again, so inner spaces get
-                            // ClearSpaceRegular once per round.
-                            if (Mathf.Abs(x) + Mathf.Abs(y) <= a)
+                            // Only spaces exactly a steps out are taken, so each space gets
+                            // ClearSpaceRegular in one round only.
+                            if (Mathf.Abs(x) + Mathf.Abs(y) == a)
                             {
                                 thisRound.Add(board.Get(originX + x, originY + y));
                             }

@@ -292,6 +292,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AGlowingPiecesBlastCleansEachSpaceAroundItOnce()
+        {
+            StartLevel(2);
+            DamagePatterns blast = UnityEngine.Object.FindObjectOfType<DamagePatterns>();
+            Put(2, 3, "Red");
+            Put(3, 3, "Red");
+            Put(4, 3, "Orange");
+            Put(4, 4, "Red", "Glowing");
+            Swipe(4, 4, 0, -1, 0f);
+            RunUntil(blast.IsRunning, 5f);
+            RunUntil(() => !blast.IsRunning(), 5f);
+
+            // The blast at (4, 3) reaches the doubly dirty (4, 4) once, which leaves it dirty (read before a refill can match there).
+            Assert.Equal("Dirty", Board.Get(4, 4).GetSpaceType().name);
+        }
+
+        [Fact]
         public void DiggingToTheTargetDepthWins()
         {
             StartLevel(3);
