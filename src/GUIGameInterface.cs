@@ -139,6 +139,8 @@ public class GUIGameInterface : Singleton<GUIGameInterface>
 			}
 
 		float out_PercComplete = (current / target)*100;
+		if (float.IsNaN(out_PercComplete))
+			out_PercComplete = 0;
 		out_PercComplete = Mathf.Clamp(out_PercComplete, 0, 100);
 
 		return out_PercComplete;
