@@ -66,6 +66,10 @@ public class HighScoreDisplayArea : MonoBehaviour
             {
                 m_loggedIn.SetActive(true);
             }
+            else
+            {
+                m_loggedIn.SetActive(false);
+            }
 
             m_loggedOut.SetActive(!loggedIntoFacebook);
 
