@@ -181,6 +181,7 @@ public class ImpDisplayBehaviour : MonoBehaviour
       else if (nextState == 1 && s_numImpsWalking < 10 && m_allowedToMove)
       {
          var goalPosition = m_spawnArea.transform.position + new Vector3(Random.Range(-1f, 1f), 0, Random.Range(-1f, 1f)) * m_spawnArea.GetMaxRadius();
+         ChangeState(ImpState.Initial);
          if (m_impNav.WalkTo(goalPosition))
          {
             // Walks give up after five seconds even if the destination is not reached.
