@@ -87,13 +87,13 @@ public class LevelSessionData
     }
 
     /// <summary>
-    /// The created-pieces total and the per-move data are not reset here; pieces created keep
-    /// accumulating across levels.
+    /// The per-move data is not reset here.
     /// </summary>
     private void ClearLevelData()
     {
         m_currentBoardTemplate = null;
 
+        m_piecesCreatedByPieceType.Clear();
         m_piecesClearedByPieceTypeName.Clear();
         m_piecesClearedByModification.Clear();
         m_specialMatchesAchieved.Clear();
