@@ -25,6 +25,10 @@ public class LifeRequestsReceivedMessageHandler : MonoBehaviour
 			m_lifeRequestsReceivedMessageData = new MessageData();
 			m_lifeRequestsReceivedMessageData.MessagePrefab = m_lifeRequestsReceivedMessagePrefab;
 			m_lifeRequestsReceivedMessageData.OnMessageConsume = GiftAllRequestedLives;
+			m_lifeRequestsReceivedMessageData.OnMessageShown = (message) => {
+				var controller = message.GetComponent<MultipleAppRequestDisplayController>();
+				controller.Refresh(LifeRequestManager.Instance.LifeRequestsReceived);
+			};
 
 			MessageManager.Instance.RegisterMessage(m_lifeRequestsReceivedMessageData);
 		}
