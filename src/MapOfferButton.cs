@@ -160,9 +160,15 @@ public class MapOfferButton : MonoBehaviour
         // Releases previously loaded textures; call this before loading new ones and when
         // destroyed.
         if (m_loadedTexture != null)
+        {
             m_loadedTexture.DeRegisterLoadAsTexture();
+            m_loadedTexture = null;
+        }
         if (m_loadedDiscountBanner != null)
+        {
             m_loadedDiscountBanner.DeRegisterLoadAsTexture();
+            m_loadedDiscountBanner = null;
+        }
     }
 
     void OnDestroy() {
