@@ -293,10 +293,14 @@ public class MapScroller : MonoBehaviour
 
 		float startDelta = target.transform.position.z - m_focalPoint.transform.position.z;
 		
-		// The target is already on the focal point, so onComplete is not invoked.
+		// The target is already on the focal point, so onComplete is invoked at once.
 		if(startDelta == 0f)
 		{
 			m_isScrollRunning = false;
+			if(onComplete != null)
+			{
+				onComplete();
+			}
 			yield break;
 		}
 
