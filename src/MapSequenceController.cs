@@ -228,7 +228,9 @@ public class MapSequenceController : Singleton<MapSequenceController> {
 
 		InputLayerInterface.Instance.DisableAllLayers();
 		m_mapScroller.Lock();
-		m_mapScroller.ScrollToInstant( m_areaMap.GetLevelNodeWorldForIndex( completedLevelIndex ).gameObject );
+		LevelNodeMarker completedLevelNodeWorld = m_areaMap.GetLevelNodeWorldForIndex( completedLevelIndex );
+		if( completedLevelNodeWorld != null )
+			m_mapScroller.ScrollToInstant( completedLevelNodeWorld.gameObject );
 		m_areaMap.SetCurrentBrightness( false );
 
 		// Both animated nodes are left out of the bulk refresh so they can change state in the
