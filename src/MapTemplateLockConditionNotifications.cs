@@ -16,7 +16,7 @@ public class MapTemplateLockConditionNotifications : MonoBehaviour {
 
 				// Initialised is checked before progress is read. Only the gate the player is
 				// standing at gets a notification.
-				if( SaveData.Instance.Initialised && SaveData.Instance.ProgressModel.GetNextLevelToComplete( null ) == condition.m_atLevel && !condition.Passes( null ) ) {
+				if( SaveData.Instance.Initialised && SaveData.Instance.ProgressModel.GetNextLevelToComplete( null ) == condition.m_atLevel && !condition.Passes( null ) && condition.GetTimeRemaining( null ) > TimeSpan.Zero ) {
 					DateTime notificationTime = DateTime.UtcNow + condition.GetTimeRemaining( null );
 					string mainLevelSetMessage = LanguageProvider.Instance.GetNamedTextImmediate( "notification_gate_open" );
 					LocalNotificationScheduler.Instance.ScheduleNotification( notificationTime, mainLevelSetMessage, mainLevelSetMessage );
