@@ -22,6 +22,14 @@ public class MaterialTextureReplacement : MonoBehaviour
         Refresh();
     }
 
+    private void OnDestroy()
+    {
+        if (ZalviZo.Singleton<AssetVersionCatalogue>.Instance != null)
+        {
+            ZalviZo.Singleton<AssetVersionCatalogue>.Instance.OnAnyNewData -= Refresh;
+        }
+    }
+
     private void OnApplicationPause(bool paused)
     {
         if (!paused)
