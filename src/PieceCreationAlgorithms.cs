@@ -43,9 +43,12 @@ public class PieceCreationAlgorithms : MonoBehaviour
         RepoolObjects();
     }
 
-    private void Destroy()
+    private void OnDestroy()
     {
-        ZalviZo.Singleton<PoolManager>.Instance.PoolsWereCleared -= RepoolObjects;
+        if (ZalviZo.Singleton<PoolManager>.Instance != null)
+        {
+            ZalviZo.Singleton<PoolManager>.Instance.PoolsWereCleared -= RepoolObjects;
+        }
     }
 
     private void RepoolObjects()
