@@ -419,14 +419,14 @@ public class PlayerBoostModel : ParseObject, ISaveableModel
 	}
 
 	/// <summary>
-	/// A first award starts counting from now. A later award adds to the stored expiry even if it
-	/// is already past, e.g. an expiry 2 hours ago plus 3 hours leaves only 1 hour remaining.
+	/// A first award starts counting from now. A later award adds to the stored expiry while it is
+	/// still ahead; an expiry already past starts counting from now again.
 	/// </summary>
 	public void AwardTimedBonus(TimedBonusTypes type, int hours)
 	{
-		if(!this.TimedBonusExpiryTimes.ContainsKey(type))
+		if(!this.TimedBonusExpiryTimes.ContainsKey(type) || this.TimedBonusExpiryTimes[type] < System.DateTime.UtcNow)
 		{
-			this.TimedBonusExpiryTimes.Add(type, System.DateTime.UtcNow);
+			this.TimedBonusExpiryTimes[type] = System.DateTime.UtcNow;
 		}
 
 		this.TimedBonusExpiryTimes[type] = this.TimedBonusExpiryTimes[type].AddHours(hours);
