@@ -67,7 +67,8 @@ public class ProfileAvatarDisplayController : MonoBehaviour, DownloadedTextureCa
 		if (m_texture != null)
 		{
 			if (Singleton<DownloadedTextureCache>.Instance != null
-				&& m_remoteModel.PlayerAvatarIndex > -1)
+				&& (m_remoteModel.PlayerAvatarIndex <= -1
+					|| m_remoteModel.PlayerAvatarIndex >= Singleton<RemoteData>.Instance.AvatarTextures.Length))
 			{
 				Singleton<DownloadedTextureCache>.Instance.DeregisterTexture(m_statusModel.FacebookId, m_textureSize, this);
 			}
