@@ -644,6 +644,10 @@ public class SaveDataSynchroniser
                 successCallback(dataSyncSuccessful);
             }
         }
+        else if (successCallback != null)
+        {
+            successCallback(false);
+        }
     }
 
     private IEnumerator ChooseRemoteData(Action<bool> DataSyncCallback)
