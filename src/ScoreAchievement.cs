@@ -20,7 +20,7 @@ public class ScoreAchievement : AchievementInstance
         {
             if(Singleton<SessionData>.Instance.GetCurrentLevelSessionData().GetDidPlayerWinRound())
             {
-                m_progress.Score += Singleton<SessionData>.Instance.GetCurrentLevelSessionData().GetScoreDuringCurrentMove();
+                m_progress.Score += Singleton<SessionData>.Instance.GetCurrentLevelSessionData().GetScore();
             }
         }
         else if(m_achievementDefinition.m_targetType == AchievementTargetTypes.InSingleMove)
