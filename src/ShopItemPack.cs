@@ -121,7 +121,7 @@ public class ShopItemPack
         }
 
         bool conditionsValid = true;
-        foreach (EligibilityCondition upgradeEligibilityCondition in EligibilityConditions)
+        foreach (EligibilityCondition upgradeEligibilityCondition in EligibilityConditions ?? new List<EligibilityCondition>())
         {
             if (!upgradeEligibilityCondition.GetIsValid())
             {
@@ -193,12 +193,12 @@ public class ShopItemPack
 			upgrade.AwardNonConsumableItem();
 		}
 
-        foreach (PlayerReward playerReward in ConsumableItems)
+        foreach (PlayerReward playerReward in ConsumableItems ?? new List<PlayerReward>())
         {
 			Singleton<CurrencyManager>.Instance.StartCoroutine( playerReward.AwardReward() );
 		}
 
-        foreach (TimedBonus timedBonus in TimedBonuses)
+        foreach (TimedBonus timedBonus in TimedBonuses ?? new List<TimedBonus>())
         {
 			timedBonus.AwardTimedBonus();
 		}
@@ -262,7 +262,7 @@ public class ShopItemPack
         if (IsOffer)
         {
             DateTime offerExpiryDate = DateTime.MaxValue;
-            foreach (EligibilityCondition condition in EligibilityConditions)
+            foreach (EligibilityCondition condition in EligibilityConditions ?? new List<EligibilityCondition>())
             {
                 DateTime? expiry = condition.GetEligibilityExpiry();
                 if (expiry != null && expiry.Value < offerExpiryDate)
