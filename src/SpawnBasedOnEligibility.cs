@@ -19,7 +19,7 @@ public class SpawnBasedOnEligibility : MonoBehaviour
 	{
 		if (m_refreshOnNewData)
 		{
-			// Subscribed in Awake and never removed here, so new assets can trigger a refresh even
+			// Subscribed in Awake and removed in OnDestroy, so new assets can trigger a refresh even
 			// while this object is disabled.
 			ZalviZo.Singleton<AssetArbitrator>.Instance.OnAnyNewAssets += RefreshIfDifferent;
 		}
@@ -34,6 +34,14 @@ public class SpawnBasedOnEligibility : MonoBehaviour
 	private void OnEnable()
 	{
 		Refresh();
+	}
+	
+	private void OnDestroy()
+	{
+		if (m_refreshOnNewData && ZalviZo.Singleton<AssetArbitrator>.Instance != null)
+		{
+			ZalviZo.Singleton<AssetArbitrator>.Instance.OnAnyNewAssets -= RefreshIfDifferent;
+		}
 	}
 	
 	private void Spawn()
