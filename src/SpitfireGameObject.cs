@@ -22,9 +22,10 @@ public class SpitfireGameObject : MonoBehaviour
         CommerceMethods.Init();
         QueueExecutor.ListenToRequests(OnLogin, typeof (RequestLogin));
         
-        // Expects a stored "player" user to exist when this runs.
+        // A stored "player" user may not exist yet when this runs.
         User user = Persistence.Get<User>( "player" );
-        QueueExecutor.UserId = user.userId;
+        if (user != null)
+            QueueExecutor.UserId = user.userId;
         QueueExecutor.DeviceModel = SystemInfo.deviceModel;
         QueueExecutor.OSVersion = SystemInfo.operatingSystem;
     }
