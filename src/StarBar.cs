@@ -243,6 +243,11 @@ public class StarBar : MonoBehaviour
                 minimumProgressBarValue = m_twoStarsDisplayPercentage;
                 progressBarRange = m_threeStarsDisplayPercentage - m_twoStarsDisplayPercentage;
 
+                if (!m_starOneFilled.IsActivated())
+                {
+                    m_starOneFilled.CustomActivate(true, 0f);
+                }
+
                 if (!m_starTwoFilled.IsActivated())
                 {
                     m_starTwoFilled.CustomActivate(true, 0f);
