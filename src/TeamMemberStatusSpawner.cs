@@ -52,7 +52,7 @@ public class TeamMemberStatusSpawner : MonoBehaviour {
 		// Ascending by moves from the team model, so the fewest moves come first. Players the team
 		// has no entry for count as 0.
 		m_allTeamMembers.Sort((TeamMemberStatusController tmsc1, TeamMemberStatusController tmsc2) => {
-			return TeamManager.Instance.GetMovesFoundByPlayer(tmsc1.RemoteModel).CompareTo(TeamManager.Instance.GetMovesFoundByPlayer(tmsc2.RemoteModel));
+			return MovesFoundFor(tmsc1).CompareTo(MovesFoundFor(tmsc2));
 		});
 		
 		for (int i = 0; i < m_allTeamMembers.Count; i++) {
@@ -64,6 +64,17 @@ public class TeamMemberStatusSpawner : MonoBehaviour {
 		m_scrollViewTransform.GetComponent<ScrollLayout>().RepositionChildren();
 		// Measured after repositioning so the scroll length fits the new rows.
 		m_scrollableArea.ContentLength = m_scrollableArea.MeasureContentLength();
+	}
+	
+	// ================================================================================
+	// ================================================================================
+	private static int MovesFoundFor(TeamMemberStatusController tmsc) {
+		try {
+			return TeamManager.Instance.GetMovesFoundByPlayer(tmsc.RemoteModel);
+		} catch (KeyNotFoundException) {
+			// A row without a remote model counts as 0, like players the team has no entry for.
+			return 0;
+		}
 	}
 	
 	// ================================================================================
