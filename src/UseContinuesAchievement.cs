@@ -6,6 +6,8 @@ using Newtonsoft.Json;
 [JsonObject(MemberSerialization.OptIn)]
 public class UseContinuesAchievement : AchievementInstance
 {
+    private int m_countedContinues;
+
     protected override void ParseAdditionalData()
     {
         base.ParseAdditionalData();
@@ -25,9 +27,16 @@ public class UseContinuesAchievement : AchievementInstance
         }
         else if(m_achievementDefinition.m_targetType == AchievementTargetTypes.Cumulative)
         {
-            // Adds the round's continues; this is called on each move end, as set up by the base
+            // Adds the round's continues not yet counted; this is called on each move end, as set up by the base
             // registration.
-            m_progress.Score += Singleton<SessionData>.Instance.GetCurrentLevelSessionData().GetNumberOfContinuesUsed();
+            int used = Singleton<SessionData>.Instance.GetCurrentLevelSessionData().GetNumberOfContinuesUsed();
+            // Fewer continues than counted means a new round, which starts counting from none.
+            if(used < m_countedContinues)
+            {
+                m_countedContinues = 0;
+            }
+            m_progress.Score += used - m_countedContinues;
+            m_countedContinues = used;
         }
     }
 }
