@@ -231,7 +231,11 @@ namespace ZalviZo
             if (!HasField(field))
             {
                 m_refreshCallback = callback;
-                m_fields = m_fields + "," + field;
+                if (m_fields == null && m_profile != null)
+                {
+                    m_fields = string.Join(",", m_profile.Keys);
+                }
+                m_fields = string.IsNullOrEmpty(m_fields) ? field : m_fields + "," + field;
                 FacebookManager.Instance.StartCoroutine(RefreshProfileData());
             }
             else if (callback != null)
