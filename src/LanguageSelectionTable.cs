@@ -64,9 +64,13 @@ public class LanguageSelectionTable : Singleton<LanguageSelectionTable>
         return GetLanguageFor(Application.systemLanguage, GetSystemLocaleName());
     }
 
-    /// <summary>The device's locale, e.g. "en_GB", read from Java as Configuration does.</summary>
+    /// <summary>The device's locale, e.g. "en_GB", read from Java as Configuration does; null off Android.</summary>
     private static string GetSystemLocaleName()
     {
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            return null;
+        }
         using (AndroidJavaClass localeClass = new AndroidJavaClass("java/util/Locale"))
         {
             using (AndroidJavaObject locale = localeClass.CallStatic<AndroidJavaObject>("getDefault"))
