@@ -14,6 +14,14 @@ public class LifeRequestsReceivedMessageHandler : MonoBehaviour
 		LifeRequestManager.Instance.OnRefresh += RefreshLifeRequestsReceived;
 	}
 
+	private void OnDestroy ()
+	{
+		if (LifeRequestManager.Instance != null)
+		{
+			LifeRequestManager.Instance.OnRefresh -= RefreshLifeRequestsReceived;
+		}
+	}
+
 	/// <summary>
 	/// Creates the message when requests first arrive, removes it when none remain, and otherwise
 	/// updates its shown callback with the current list.
