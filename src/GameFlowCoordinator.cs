@@ -217,7 +217,7 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 
 	/// <summary>
 	/// The rules found the round lost: a bomb that went off ends it at once, running out of moves offers
-	/// more.
+	/// more while the continues table has a row left, and loses the level once each is used.
 	/// </summary>
 	public void LevelLost()
 	{
@@ -231,9 +231,13 @@ public class GameFlowCoordinator : Singleton<GameFlowCoordinator>
 		{
 			UIPopupManager.Instance.DisplayPopup(m_noValidMovesPopupPrefab);
 		}
-		else
+		else if (SessionData.Instance.GetCurrentLevelSessionData().GetNumberOfContinuesUsed() < Configuration.Current.MiscData.GetNumberOfContinuesAvailable())
 		{
 			ShowOutOfMovesPopup();
+		}
+		else
+		{
+			ShowLevelLostPopup();
 		}
 	}
 

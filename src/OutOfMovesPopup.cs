@@ -65,7 +65,7 @@ public class OutOfMovesPopup : MonoBehaviour
 		m_movesTarget = GameObject.Find("MovesCounter").transform;
 
 		// Continues used so far on this level index the Continues table, so each later continue in
-		// the same level reads the next row; an index past the table's end throws here.
+		// the same level reads the next row; the coordinator offers this popup only while a row is left.
 		int numberOfContinuesUsedForLevel = SessionData.Instance.GetCurrentLevelSessionData().GetNumberOfContinuesUsed();
 
 		Continue info = Configuration.Current.MiscData.Continues[numberOfContinuesUsedForLevel];

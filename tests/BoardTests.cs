@@ -266,6 +266,24 @@ namespace Tests
         }
 
         [Fact]
+        public void OnceEveryContinueOfTheTableIsUsedRunningOutOfMovesLosesTheLevel()
+        {
+            StartLevel(0);
+            for (int i = 0; i < Configuration.Current.MiscData.Continues.Count; i++)
+            {
+                Session.AddContinueUsed();
+            }
+            while (GUIGameInterface.Instance.GetMovesRemaining() > 1)
+            {
+                Session.UseTurn();
+            }
+            MatchLine("Green", 4, 6);
+
+            Assert.Equal("LosePopup(Clone)", PopupName);
+            Assert.Equal(4, SaveData.Instance.StatusModel.GetLives());
+        }
+
+        [Fact]
         public void CollectingEveryHarvestTargetWins()
         {
             StartLevel(1);
