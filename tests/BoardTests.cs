@@ -158,6 +158,9 @@ namespace Tests
             MatchLine("Red", 0, 0, 3, "StripedHorizontal");
             int afterStripe = Session.GetScore();
             Assert.True(afterStripe >= 60 + 100 + 40 * 8);
+            // A long cascade can outlast the swipe's wait; the next swipe needs the board back.
+            RunUntil(Board.IsInteractive, 30f);
+            afterStripe = Session.GetScore();
 
             Put(3, 3, "Red", "StripedHorizontal");
             Put(4, 3, "Blue", "Glowing");
