@@ -43,8 +43,8 @@ public class SocialSharer : Singleton<SocialSharer>
             byte[] funnyBytes = funnyTexture.EncodeToPNG();
             if(doNativeShare)
             {
-                // The intent needs a file on disk; it is deleted right after the intent is
-                // launched.
+                // The intent needs a file on disk; the receiving app reads it later, so it is
+                // deleted when the sharer is destroyed.
                 FileSystem.Provider.WriteAllBytes(pathToImage, FileSystem.FileType.SaveData, funnyTexture.EncodeToPNG());
             }
 						
@@ -59,15 +59,19 @@ public class SocialSharer : Singleton<SocialSharer>
 
 			// The composite texture is destroyed once the share has been handed off.
 			Destroy(funnyTexture);
-
-            if(doNativeShare)
-            {
-                FileSystem.Provider.Delete(pathToImage, FileSystem.FileType.SaveData);
-            }
         }
 
 		callback(success);
     }
+
+	private void OnDestroy()
+	{
+		var pathToImage = DataPathResolver.persistentDataPath + "/" + s_tempFileName;
+		if (FileSystem.Provider.Exists(pathToImage, FileSystem.FileType.SaveData))
+		{
+			FileSystem.Provider.Delete(pathToImage, FileSystem.FileType.SaveData);
+		}
+	}
 
 	private void ShareNativeAndroid(string caption, string imagePath, Action<bool> successCallback)
 	{

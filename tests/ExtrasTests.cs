@@ -194,6 +194,19 @@ namespace Tests
         }
 
         [Fact]
+        public void ANativelySharedPostcardKeepsItsImageForTheReceivingAppUntilTheSharerGoes()
+        {
+            StartGame();
+            Run("wait 5", "tap StartScreen/m_startButton", "wait 3", "tap PostcardButton", "wait 1", "tap ShareButton", "wait 2");
+
+            string image = EtceteraAndroid.SharedImages.Last().Key;
+            Assert.Equal("Postcard Shared!", Commands.Find("MessagePopup(Clone)/Title").GetComponent<tk2dTextMesh>().text);
+            Assert.True(File.Exists(image));
+            UnityEngine.Object.DestroyImmediate(SocialSharer.Instance);
+            Assert.False(File.Exists(image));
+        }
+
+        [Fact]
         public void TheSplashShowsTheFunnyPictureThatTheLastRunSaved()
         {
             StartGame();
