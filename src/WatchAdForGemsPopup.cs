@@ -104,11 +104,11 @@ public class WatchAdForGemsPopup : MonoBehaviour {
 			SaveData.Instance.SaveModels(SaveData.SaveType.SyncUpToServer, false, null);
 
 			var data = new UIPopupData();
-			// The popup is always set up as hard currency with the ad's amount, whatever
-			// m_rewardType is.
+			// The popup names the awarded currency; it has no lives title, so a lives reward shows
+			// as hard currency.
 			data.PopupStartCallback = delegate (UIPopUp popup) {
 				var popupController = popup.GetComponent<ReceivedCurrencyPopup>();
-				popupController.SetUp(PurchaseCurrency.HardCurrency, rewardAmount);
+				popupController.SetUp(m_rewardType == RewardType.SoftCurrency ? PurchaseCurrency.SoftCurrency : PurchaseCurrency.HardCurrency, rewardAmount);
 			};
 
 			if (m_receivedCurrencyPopup != null) {
